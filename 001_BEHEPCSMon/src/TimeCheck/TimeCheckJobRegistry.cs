@@ -1,0 +1,17 @@
+using BEHEPCSMon.Common;
+using FluentScheduler;
+using System;
+
+namespace BEHEPCSMon.TimeCheck
+{
+    public class TimeCheckJobRegistry : Registry
+    {
+        public TimeCheckJobRegistry(int schedule)
+        {
+            // Runs once immediately at JobManager initialization, then every schedule
+            // milliseconds.
+            Schedule<TenantAwareJob<TimeCheckJob>>().WithName(Constants.TimeCheck).ToRunNow()
+                .AndEvery(Convert.ToInt32(schedule)).Milliseconds();
+        }
+    }
+}

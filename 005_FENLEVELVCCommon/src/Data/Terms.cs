@@ -1,0 +1,3 @@
+namespace FENLEVEL.VC.Common.Data
+{
+}
