@@ -44,7 +44,7 @@ namespace FENLEVEL.VC.Common.Performance {
          get; set;
       }
       /// <summary>
-      /// GraphCompleted logs the whole tree once the root point stops; EachToken logs each point as
+      /// GraphCompleted logs the whole tree once the root point stops; PointCompleted logs each point as
       /// its token is disposed.
       /// </summary>
       public static LogEvent LogTrigger { get; set; }
@@ -211,7 +211,7 @@ namespace FENLEVEL.VC.Common.Performance {
          public void Dispose() {
             var caller = Logging.Caller.MyCaller();
             _parent._stopPoint(this, caller); // pass the caller in case we're supposed to log
-            if (LogTrigger == LogEvent.EachToken && EnablePerformanceLogging) {
+            if (LogTrigger == LogEvent.PointCompleted && EnablePerformanceLogging) {
                Logging.LogService.DebugCustom("Performance", Logging.Caller.MyCaller(), Point.ToString(), "Performance Point");
             }
          }

@@ -91,7 +91,7 @@ namespace FENLEVEL.VC.Common.VueCentric
             _track?.Dispose();
 
             // Errors are always logged, even when no ErrorHandler is set.
-            LogService.Error($"Async RPC [{handle}] error {errorCode}: {errorText}");
+            LogService.Error($"Async RPC [{handle}] error {errorCode}: {errorText}", (Exception)null);
 
             // ErrorHandler is optional. When it is null, the logged entry is the only trace of the
             // failure.

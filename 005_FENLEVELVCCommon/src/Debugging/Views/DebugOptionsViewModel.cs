@@ -15,7 +15,6 @@ using FENLEVEL.VC.Common.Licensing;
 using FENLEVEL.VC.Common.Performance;
 using FENLEVEL.VC.Common.Service.Logging;
 using FENLEVEL.VC.Common.UI;
-using FENLEVEL.VC.Common.UI.Prompt;
 using FENLEVEL.VC.Common.Util;
 
 

@@ -1,5 +1,0 @@
-using System.Collections.Concurrent;
-
-namespace FENLEVEL.VC.Common.Data
-{
-}
