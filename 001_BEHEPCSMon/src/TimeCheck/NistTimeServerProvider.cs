@@ -1,13 +1,9 @@
 using System.Collections.Generic;
+using System.Configuration;
 using System.Linq;
 
 namespace BEHEPCSMon.TimeCheck
 {
-    public interface ITimeServerProvider
-    {
-        List<string> GetAvailableServers();
-    }
-
     /// <summary>
     /// Fixed list of NIST hostnames, tried in this order. TimeCheckJob stops at the first one that
     /// answers.
@@ -35,7 +31,9 @@ namespace BEHEPCSMon.TimeCheck
 
         /// <summary>
         /// A new list on every call, so callers may change it without touching the shared array.
+        /// The appSettings key TimeServers (a comma-separated list), when present, replaces the list.
         /// </summary>
-        public List<string> GetAvailableServers() => NIST_SERVERS.ToList();
+        public List<string> GetAvailableServers() =>
+            (ConfigurationManager.AppSettings["TimeServers"]?.Split(',') ?? NIST_SERVERS).ToList();
     }
 }
