@@ -5,8 +5,13 @@
  *
  * CSS_SessionClass keeps its state in plain members: named parameters, registered objects and
  * services, event subscribers, traces, and the current patient, encounter, site and user. Every
- * server call goes through CallRPC (the typed CallRPC* methods and CallRPCAsync convert its text);
- * this class has no server, so CallRPC fails until a connected session supplies it.
+ * server call goes through CallRPC (the typed CallRPC* methods and CallRPCAsync convert its text),
+ * which sends it to the RPMS stand-in server (see Broker.cs for the address and sign-on settings);
+ * the session connects on its first call. A list parameter goes as one field, its lines joined by
+ * LF; a list reply comes back as comma text. SetPatient, SetEncounter, SetUser and SetSite (the
+ * host's part) look the context up on the server; a patient or encounter change fires
+ * CONTEXT.PATIENT or CONTEXT.ENCOUNTER. Remote events go through the server, which the session
+ * polls for the events it subscribed to.
  */
 using System;
 using System.Collections.Generic;
@@ -131,6 +136,8 @@ namespace CIA_CSS
 		private readonly HashSet<int> _aborted = new HashSet<int>();
 		private int _lastHandle;
 		private int _contextChanges;
+		private Broker _broker;
+		private Timer _poll;
 
 		public CSS_SessionClass()
 		{
@@ -149,7 +156,7 @@ namespace CIA_CSS
 		public virtual int HostPort { get; protected set; }
 		public virtual EnumCCOWState CCOWState { get; protected set; }
 		public virtual bool DebugMode { get; set; }
-		public virtual DateTime HostDateTime => DateTime.Now;
+		public virtual DateTime HostDateTime => this.CallRPCDate("CIA HOST TIME", null);
 		public virtual string DomainName { get; protected set; } = "";
 		public virtual string HostAddress { get; protected set; } = "";
 		public virtual string SiteName => this.Site.LongName;
@@ -181,21 +188,74 @@ namespace CIA_CSS
 				_params[name] = value;
 		}
 
-		/// <summary>HostName is "host" or "host:port".</summary>
+		/// <summary>HostName is "host:port"; signs on with the RPMS_SIGNON codes and takes the signed-on user as the current user.</summary>
 		public virtual bool Connect(string HostName)
 		{
 			var parts = (HostName ?? "").Split(':');
-			this.HostName = parts[0];
-			this.HostAddress = parts[0];
-			this.HostPort = parts.Length > 1 && int.TryParse(parts[1], out var port) ? port : 0;
+			var signOn = (Broker.Setting("RPMS_SIGNON") ?? "").Split(';');
+			lock (_lock)
+			{
+				this.Disconnect();
+				var broker = new Broker(parts[0], parts.Length > 1 ? int.Parse(parts[1]) : 0);
+				try
+				{
+					broker.Send("SIGNON", signOn[0], signOn.Length > 1 ? signOn[1] : "", signOn.Length > 2 ? signOn[2] : "");
+				}
+				catch
+				{
+					broker.Dispose();
+					throw;
+				}
+				_broker = broker;
+				this.HostName = parts[0];
+				this.HostAddress = parts[0];
+				this.HostPort = parts.Length > 1 ? int.Parse(parts[1]) : 0;
+				foreach (var name in _subscribers.Keys)
+					_broker.Send("SUB", name);
+				_poll = new Timer(__ => this._pollEvents(), null, 500, 500);
+			}
+			this.SetUser("");
 			return true;
 		}
 
 		public virtual void Disconnect()
 		{
-			this.HostName = "";
-			this.HostAddress = "";
-			this.HostPort = 0;
+			lock (_lock)
+			{
+				_poll?.Dispose();
+				_poll = null;
+				_broker?.Dispose();
+				_broker = null;
+				this.HostName = "";
+				this.HostAddress = "";
+				this.HostPort = 0;
+			}
+		}
+
+		/// <summary>The connection to the server, made on first use from the RPMS_SERVER setting.</summary>
+		private Broker _server()
+		{
+			lock (_lock)
+			{
+				if (_broker == null)
+					this.Connect(Broker.Setting("RPMS_SERVER") ?? throw new InvalidOperationException("The session is not connected: set RPMS_SERVER to the RPMS server's host:port."));
+				return _broker;
+			}
+		}
+
+		private void _pollEvents()
+		{
+			string[] events;
+			try
+			{
+				events = _broker?.Send("POLL") ?? new string[0];
+			}
+			catch (Exception)
+			{
+				return;
+			}
+			for (int i = 0; i + 1 < events.Length; i += 2)
+				this.EventFireLocal(events[i], events[i + 1]);
 		}
 
 		public virtual bool CanDisconnect(bool Survey)
@@ -241,22 +301,38 @@ namespace CIA_CSS
 		#region server calls
 
 		/// <summary>
-		/// Runs one server call and returns its reply text. This session has no server; a connected
-		/// session overrides it.
+		/// Runs one server call and returns its reply text. Params is one value or an array of
+		/// them; a value that is itself a list (not a string) is sent as its lines joined by LF.
 		/// </summary>
 		protected virtual string CallRPC(string RPCName, object Params)
 		{
-			throw new InvalidOperationException($"RPC '{RPCName}' failed: the session is not connected to a server.");
+			var values = Params is object[] array ? array : Params == null ? new object[0] : new[] { Params };
+			var fields = values.Select(v => v is string || !(v is System.Collections.IEnumerable list)
+				? _text(v) : string.Join("\n", list.Cast<object>().Select(_text)));
+			return this._server().Send(new[] { "RPC", RPCName }.Concat(fields).ToArray())[0];
 		}
 
+		private static string _text(object value)
+		{
+			return value is bool b ? (b ? "1" : "0") : Convert.ToString(value, CultureInfo.InvariantCulture) ?? "";
+		}
+
+		private static string[] _lines(string reply)
+		{
+			return string.IsNullOrEmpty(reply) ? new string[0] : reply.Replace("\r\n", "\n").TrimEnd('\n').Split('\n');
+		}
+
+		/// <summary>The reply's lines as comma text: a line holding a space, comma or quote is quoted, its quotes doubled.</summary>
 		public virtual string CallRPCList(string RPCName, object Params)
 		{
-			return this.CallRPC(RPCName, Params);
+			return string.Join(",", _lines(this.CallRPC(RPCName, Params))
+				.Select(l => l.IndexOfAny(new[] { ' ', ',', '"' }) < 0 ? l : "\"" + l.Replace("\"", "\"\"") + "\""));
 		}
 
+		/// <summary>The reply's lines joined by CR LF.</summary>
 		public virtual string CallRPCText(string RPCName, object Params)
 		{
-			return this.CallRPC(RPCName, Params);
+			return string.Join("\r\n", _lines(this.CallRPC(RPCName, Params)));
 		}
 
 		public virtual string CallRPCStr(string RPCName, object Params)
@@ -278,7 +354,12 @@ namespace CIA_CSS
 		/// <summary>The reply is a FileMan date (YYYMMDD.HHMMSS, YYY being the year less 1700).</summary>
 		public virtual DateTime CallRPCDate(string RPCName, object Params)
 		{
-			var text = (this.CallRPC(RPCName, Params) ?? "").Trim();
+			return _fmDate(this.CallRPC(RPCName, Params));
+		}
+
+		private static DateTime _fmDate(string reply)
+		{
+			var text = (reply ?? "").Trim();
 			if (!decimal.TryParse(text, NumberStyles.Number, CultureInfo.InvariantCulture, out var fm) || fm < 1)
 				return DateTime.MinValue;
 			var date = (int)fm;
@@ -426,6 +507,8 @@ namespace CIA_CSS
 					_subscribers[EventType] = list = new List<ICSS_SessionEvents>();
 				if (!list.Contains(CallBack))
 					list.Add(CallBack);
+				if (list.Count == 1)
+					_broker?.Send("SUB", EventType);
 			}
 		}
 
@@ -454,10 +537,50 @@ namespace CIA_CSS
 			this.EventCallback?.Invoke(EventType, EventStub);
 		}
 
-		/// <summary>Sends the event to other sessions through the server; this session has none, so only its own subscribers get it.</summary>
+		/// <summary>Sends the event through the server to every session subscribed to it, this one included.</summary>
 		public virtual void EventFireRemote(string EventType, string EventStub, string Recipients)
 		{
-			this.EventFireLocal(EventType, EventStub);
+			this.CallRPC("CIA HOST EVENT", new object[] { EventType, EventStub });
+		}
+
+		#endregion
+
+		#region context (the host's part)
+
+		/// <summary>Makes the patient with this DFN current ("" for none) and fires CONTEXT.PATIENT.</summary>
+		public virtual void SetPatient(string dfn)
+		{
+			var p = string.IsNullOrEmpty(dfn) ? new string[3] : this.CallRPCStr("CIA HOST PATIENT", dfn).Split('^');
+			this.Patient.Handle = string.IsNullOrEmpty(dfn) ? 0 : double.Parse(dfn, CultureInfo.InvariantCulture);
+			this.Patient.Name = p[0] ?? "";
+			this.Patient.Sex = p[1] ?? "";
+			this.Patient.DOB = string.IsNullOrEmpty(p[2]) ? DateTime.MinValue : _fmDate(p[2]);
+			this.EventFireLocal("CONTEXT.PATIENT", dfn);
+		}
+
+		/// <summary>Makes the visit with this id current ("" for none) and fires CONTEXT.ENCOUNTER.</summary>
+		public virtual void SetEncounter(string visitId)
+		{
+			var e = string.IsNullOrEmpty(visitId) ? new[] { "", "0", "", "0" } : this.CallRPCStr("CIA HOST ENCOUNTER", visitId).Split('^');
+			this.Encounter.VisitID = visitId ?? "";
+			this.Encounter.Provider = double.Parse(e[1], CultureInfo.InvariantCulture);
+			this.Encounter.ProviderName = e[2];
+			this.Encounter.Locked = e[3] == "1";
+			this.EventFireLocal("CONTEXT.ENCOUNTER", visitId);
+		}
+
+		/// <summary>Makes the user with this DUZ current ("": the signed-on user).</summary>
+		public virtual void SetUser(string duz)
+		{
+			var u = this.CallRPCStr("CIA HOST USER", duz).Split('^');
+			this.User.Handle = double.Parse(u[0], CultureInfo.InvariantCulture);
+			this.User.ESig = u[2];
+		}
+
+		public virtual void SetSite(string number)
+		{
+			this.Site.LongName = this.CallRPCStr("CIA HOST SITE", number);
+			this.Site.Handle = double.Parse(number, CultureInfo.InvariantCulture);
 		}
 
 		#endregion
