@@ -10,6 +10,7 @@ using System;
 using System.ComponentModel;
 using System.Windows;
 using System.Windows.Controls;
+using EdgeBrowserComponent.Install;
 using Microsoft.Web.WebView2.Core;
 using Microsoft.Web.WebView2.Wpf;
 using FENLEVEL.VC.Common.Extensions;
@@ -31,8 +32,13 @@ public class EdgeChromiumBrowser : UserControl, INotifyPropertyChanged, IBrowser
 
     public EdgeChromiumBrowser() {
         // Only queries and logs the installed runtime version; the WebView2 control is not created
-        // until Browser is first read.
-        var ver = CoreWebView2Environment.GetAvailableBrowserVersionString();
+        // until Browser is first read. A missing runtime is reported as EdgeNotFoundException.
+        string ver;
+        try {
+            ver = CoreWebView2Environment.GetAvailableBrowserVersionString();
+        } catch (WebView2RuntimeNotFoundException ex) {
+            throw new EdgeNotFoundException("The Edge WebView2 Runtime is not installed.", ex);
+        }
         LogService.Debug($"Instantiating WebView2 control for Edge version '{ver}'");
     }
 
@@ -130,7 +136,7 @@ public class EdgeChromiumBrowser : UserControl, INotifyPropertyChanged, IBrowser
             UserDataFolder = userData
         };
 
-        wv.CoreWebView2Ready += browser_CoreWebView2Ready;
+        wv.CoreWebView2InitializationCompleted += browser_CoreWebView2Ready;
         wv.NavigationStarting += (x, e) => {
             CanRefresh = false;
             CanStop    = true;
