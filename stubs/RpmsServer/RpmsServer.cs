@@ -86,6 +86,8 @@ namespace RpmsServer
             var server = new Server(args[1]);
             server.Start(int.Parse(args[0]));
             Console.WriteLine($"RPMS stand-in listening on 127.0.0.1:{server.Port} with data {Path.GetFullPath(args[1])}");
+            if (args.Contains("--ntp"))
+                NtpResponder.TryStart(Console.Out);
             string line;
             while ((line = Console.ReadLine()) != null)
                 Console.WriteLine(server.RunCommand(line));

@@ -29,9 +29,12 @@ namespace BEHEPCSMon.Common
             }
         }
 
+        /// <summary>
+        /// Serial numbers are positive, so "8F3C" is 36668 whatever its first bit.
+        /// </summary>
         public static Org.BouncyCastle.Math.BigInteger GetBigInteger(this string hex)
         {
-            return new Org.BouncyCastle.Math.BigInteger(hex.BytesFromHex());
+            return new Org.BouncyCastle.Math.BigInteger(1, hex.BytesFromHex());
         }
 
         /// <summary>

@@ -38,7 +38,15 @@ namespace BEHEPCSMon.TimeCheck
             catch (Exception e)
             {
                 logger.Error(e, e.Message);
-                auditLog.Audit("EPCS02", string.Empty, string.Empty, string.Empty);
+                try
+                {
+                    auditLog.Audit("EPCS02", string.Empty, string.Empty, string.Empty);
+                }
+                catch (Exception auditException)
+                {
+                    // The audit goes to the tenant's server; when that refuses it, it is logged instead.
+                    logger.Error(auditException, auditException.Message);
+                }
             }
         }
 
