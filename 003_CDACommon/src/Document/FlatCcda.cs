@@ -43,6 +43,11 @@ namespace CDACommon.Document {
         /// </summary>
         private Timer _sectionOrderChangeTimer = new Timer(SectionOrderChangeDelayMS);
         /// <summary>
+        /// The dispatcher of the thread that built this document and owns its sections; the timer
+        /// hands order changes back to it.
+        /// </summary>
+        private readonly Dispatcher _dispatcher = Dispatcher.CurrentDispatcher;
+        /// <summary>
         /// True while ApplyDisplayPreferences assigns OrderIndex and IsVisible itself, so
         /// Section_PropertyChanged ignores those changes instead of recursing into another
         /// recalculation.
@@ -152,7 +157,7 @@ namespace CDACommon.Document {
         /// XML and would otherwise discard the new order before it is saved.
         /// </summary>
         private void _sectionOrderChangeTimer_Elapsed(object sender, ElapsedEventArgs e) {
-            Dispatcher.CurrentDispatcher.Invoke(new Action(() => {
+            _dispatcher.Invoke(new Action(() => {
                 this.UpdatePreferences();
                 this.RecalculateState();
             }));

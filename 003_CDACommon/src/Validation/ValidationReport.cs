@@ -5,8 +5,7 @@
  * or Warning. For the SVRL and JSON inputs the item also gets the parsed source document and a
  * namespace manager, so it can be tied back to its place in the document. The grouped views are
  * built lazily from ValidationFailures on first read and then cached, so items must be loaded
- * before a view first asks for them. HasErrors is computed after loading in the SVRL and JSON
- * paths.
+ * before a view first asks for them. HasErrors is computed after loading in every path.
  */
 using CDACommon.Document;
 using CDACommon.Extensions;
@@ -204,6 +203,8 @@ namespace CDACommon.Validation
             ValidationFailures.AddRange(
                 from x in warnings
                 select new ValidationItem(x, "", "", x, "", ValidationResultLevel.Warning));
+
+            HasErrors = ValidationFailures.Any(x => x.ResultLevel == ValidationResultLevel.Error);
         }
 
         /// <summary>

@@ -8,7 +8,7 @@
  */
 using System;
 using BEHSNMDSvc;
-using FENLEVEL.VC.Common.VueCentric.Context;
+using static FENLEVEL.VC.Common.VueCentric.Context;
 
 namespace CDACommon.VueCentric {
   public static class SnomedService {

@@ -1,10 +1,12 @@
 /*
- * Sends a document to the public online reference checker and turns its JSON reply into a
+ * Sends a document to the public online reference checker (or to the server named by the
+ * appSettings key ReferenceValidatorAPI) and turns its JSON reply into a
  * ValidationReport. Each call builds a new client, blocks until the reply arrives, and throws if
  * the request fails.
  */
 using CDACommon.Document;
 using RestSharp;
+using System.Configuration;
 using System.Text;
 
 namespace CDACommon.Validation.Validators
@@ -23,7 +25,7 @@ namespace CDACommon.Validation.Validators
         private string ApiValidate(ICdaDocument doc)
         {
             byte[] data = Encoding.UTF8.GetBytes(doc.SourceXml);
-            var client = new RestClient(API_SERVER);
+            var client = new RestClient(ConfigurationManager.AppSettings["ReferenceValidatorAPI"] ?? API_SERVER);
             var request = new RestRequest(API_ENDPOINT, Method.POST);
 
             // The query parameters pick the check objective. The document's UTF-8 bytes are

@@ -74,7 +74,7 @@ namespace CDACommon.Validation.Validators
 
             string pipelineXslt = sourceDir + @"iso_dsdl_include.xsl";
             string pipelineXslt2 = sourceDir + @"iso_abstract_expand.xsl";
-            string pipelineXslt3 = sourceDir + @"iso_svrl_for_xslt2.xsl";
+            string pipelineXslt3 = sourceDir + @"iso_svrl_for_xslt1.xsl";
 
             var resolverDir = new Uri(sourceDir);
 

@@ -9,7 +9,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Navigation;
 using CDACommon.Service.SectionPreference;
-using FENLEVEL.VC.Common.HTMLParser;
 using WPF.JoshSmith.ServiceProviders.UI;
 
 namespace CDACommon.Views.DocumentViewer

@@ -97,9 +97,9 @@ namespace CDACommon.Views.DocumentViewer
   </body>
 </html>";
         /// <summary>
-        /// Holds the first report delivered by a validation callback, even one from a window that
+        /// Holds the first report of a validation that ran, even one delivered to a window that
         /// has since been hidden. It is never cleared, so later Validate clicks reuse it for the
-        /// window's lifetime.
+        /// window's lifetime; skipped or failed reports are not kept.
         /// </summary>
         private ValidationReport _validationReport;
 
@@ -178,7 +178,8 @@ namespace CDACommon.Views.DocumentViewer
                 // this call returns.
                 DocumentValidator.QueueValidation(_document, sync, report =>
                 {
-                    _validationReport = report;
+                    if (!report.IsValidationSkipped)
+                        _validationReport = report;
 
                     // This callback could take a while to return, so once it does we must make sure this window is still visible, or the control
                     // could crash trying to show messages
@@ -306,7 +307,7 @@ namespace CDACommon.Views.DocumentViewer
                         // Any answer other than Ok, including closing the prompt, leaves the
                         // preferences untouched.
                         if (MessageService.Ask("Are you sure you wish to reset your CCDA display preferences?"
-                                            , resultOptions: QuestionType.OkCancel, title: "Reset Preferences") != InteractionResult.Ok)
+                                            , qType: QuestionType.OkCancel, title: "Reset Preferences") != InteractionResult.Ok)
                             return;
 
                         var defaultPreferences = new UserSectionPreferences();
