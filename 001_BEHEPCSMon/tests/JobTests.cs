@@ -29,7 +29,7 @@ using Xunit;
 public class JobTests : IDisposable
 {
     private static readonly MemoryTarget Log = new MemoryTarget { Layout = "${event-properties:item=Job} ${event-properties:item=Tenant} ${message}" };
-    private static readonly string Crl = ServeCrl();
+    private static readonly string Crl = ServeCrls();
     private static readonly Lazy<bool> Started = new Lazy<bool>(StartProgram);
     private readonly List<Server> servers = new List<Server>();
 
@@ -51,7 +51,7 @@ public class JobTests : IDisposable
         return ended.Wait(TimeSpan.FromSeconds(30));
     }
 
-    private static string ServeCrl()
+    private static string ServeCrls()
     {
         var probe = new TcpListener(IPAddress.Loopback, 0);
         probe.Start();
@@ -60,24 +60,24 @@ public class JobTests : IDisposable
         var http = new HttpListener();
         http.Prefixes.Add(url);
         http.Start();
-        var crl = File.ReadAllBytes(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "ca.crl"));
         new Thread(() =>
         {
             while (true)
             {
                 var context = http.GetContext();
+                var crl = File.ReadAllBytes(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, context.Request.Url.Segments.Last()));
                 context.Response.OutputStream.Write(crl, 0, crl.Length);
                 context.Response.Close();
             }
         }) { IsBackground = true }.Start();
-        return url + "ca.crl";
+        return url;
     }
 
     private Server Serve()
     {
         var data = Path.GetTempFileName();
         File.WriteAllText(data, File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "sample-data.txt"))
-            .Replace("http://127.0.0.1:8123/ca.crl", Crl));
+            .Replace("http://127.0.0.1:8123/", Crl));
         var server = new Server(data) { Log = TextWriter.Null };
         server.Start(0);
         servers.Add(server);
@@ -128,7 +128,7 @@ public class JobTests : IDisposable
     {
         var server = Serve();
         RunWith<TenantAwareCertificateCheckJob>(TenantOf(server.Port));
-        server.RunCommand($"newcert 5C7D http://127.0.0.1:1/ca.crl {Crl}");
+        server.RunCommand($"newcert 5C7D http://127.0.0.1:1/ca.crl {Crl}ca.crl");
         Assert.True(SpinWait.SpinUntil(() => Status(server, "5C7D") == "V", 10000));
     }
 
@@ -199,7 +199,7 @@ public class JobTests : IDisposable
         var server = Serve();
         var session = new BMXRemoteSession(new Proxy { Tenant = TenantOf(server.Port) });
         new CertificateCheckService(new CertificateStatusService(session), new Logger<JobTests>(), new RevocationCheckerFactory())
-            .CheckSingle(new CertificateInfo { Serial = "8F3C", CrlEndpoints = { Crl } });
+            .CheckSingle(new CertificateInfo { Serial = "8F3C", CrlEndpoints = { Crl + "ca.crl" } });
         Assert.Equal("R", Status(server, "8F3C"));
     }
 

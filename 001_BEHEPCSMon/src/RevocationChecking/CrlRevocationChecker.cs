@@ -79,7 +79,8 @@ namespace BEHEPCSMon.RevocationChecking
 
                     // CRL is assigned last because the early return relies on it. A failure
                     // between the two assignments leaves CRL null, so the next call retries.
-                    RevokedCertificates = aCrl.GetRevokedCertificates();
+                    // A CRL that revokes nothing gives no set: an empty one stands for it.
+                    RevokedCertificates = aCrl.GetRevokedCertificates() ?? new HashSet();
                     CRL = aCrl;
                 }
                 catch (Exception e)
