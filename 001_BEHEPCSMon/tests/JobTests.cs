@@ -1,7 +1,7 @@
 /*
  * BEHEPCSMon's jobs end to end through the program's own classes as Startup joins them (the jobs
  * come from the JobFactory Startup hands to the scheduler), against the RPMS stand-in server
- * in-process, the NTP responder on 127.0.0.1:123 and the sample CRL served over HTTP.
+ * in-process, the NTP responder (on 127.0.0.2:123) and the sample CRL served over HTTP.
  */
 using System;
 using System.Collections.Generic;
@@ -31,6 +31,9 @@ public class JobTests : IDisposable
     private static readonly MemoryTarget Log = new MemoryTarget { Layout = "${event-properties:item=Job} ${event-properties:item=Tenant} ${message}" };
     private static readonly string Crl = ServeCrls();
     private static readonly Lazy<bool> Started = new Lazy<bool>(StartProgram);
+    // The time servers the tests' App.config names: a loopback address of their own, so that a
+    // stand-in started by hand on 127.0.0.1 doesn't answer them.
+    private const string Ntp = "127.0.0.2";
     private readonly List<Server> servers = new List<Server>();
 
     private class Proxy : IServiceProxy
@@ -140,7 +143,7 @@ public class JobTests : IDisposable
     {
         var server = Serve();
         server.RunCommand("clock " + offsetSeconds);
-        using (new NtpResponder())
+        using (new NtpResponder(Ntp))
             RunWith<TenantAwareJob<TimeCheckJob>>(TenantOf(server.Port));
         Assert.Equal(audits, Audits(server));
         Assert.InRange(double.Parse(server.Data.Rows("audit").First()[3]), offsetSeconds * 1000 - 2000, offsetSeconds * 1000 + 2000);
@@ -174,7 +177,7 @@ public class JobTests : IDisposable
         down.Stop();
         var good = Serve();
         var tenants = new[] { TenantOf(wrong.Port, "WRONG"), TenantOf(down.Port), TenantOf(good.Port) };
-        using (new NtpResponder())
+        using (new NtpResponder(Ntp))
         {
             RunWith<TenantAwareCertificateCheckJob>(tenants);
             RunWith<TenantAwareJob<TimeCheckJob>>(tenants);
@@ -206,7 +209,7 @@ public class JobTests : IDisposable
     [Fact]
     public void NtpGetUtc_ReadsTheTimeServersClock()
     {
-        using (new NtpResponder())
-            Assert.InRange(new NTPConnection("localhost").GetUtc(), DateTime.UtcNow.AddSeconds(-2), DateTime.UtcNow.AddSeconds(2));
+        using (new NtpResponder(Ntp))
+            Assert.InRange(new NTPConnection(Ntp).GetUtc(), DateTime.UtcNow.AddSeconds(-2), DateTime.UtcNow.AddSeconds(2));
     }
 }

@@ -19,13 +19,12 @@ namespace RpmsServer
         private readonly UdpClient udp;
         private volatile bool closed;
 
-        public NtpResponder(int port = 123)
+        /// <param name="address">A loopback address: 127.0.0.1 by default (tests use another, clear of a running stand-in).</param>
+        public NtpResponder(string address = "127.0.0.1")
         {
-            udp = new UdpClient(new IPEndPoint(IPAddress.Loopback, port));
+            udp = new UdpClient(new IPEndPoint(IPAddress.Parse(address), 123));
             new Thread(Serve) { IsBackground = true }.Start();
         }
-
-        public int Port => ((IPEndPoint)udp.Client.LocalEndPoint).Port;
 
         /// <summary>Starts the responder on 127.0.0.1:123 and says so; when the port can't be bound, says why.</summary>
         public static NtpResponder TryStart(TextWriter log)
@@ -33,7 +32,7 @@ namespace RpmsServer
             try
             {
                 var responder = new NtpResponder();
-                log.WriteLine($"NTP responder listening on UDP 127.0.0.1:{responder.Port}");
+                log.WriteLine("NTP responder listening on UDP 127.0.0.1:123");
                 return responder;
             }
             catch (SocketException e)
