@@ -35,6 +35,7 @@ public class JobTests : IDisposable
     // stand-in started by hand on 127.0.0.1 doesn't answer them.
     private const string Ntp = "127.0.0.2";
     private readonly List<Server> servers = new List<Server>();
+    private readonly List<string> dataFiles = new List<string>();
 
     private class Proxy : IServiceProxy
     {
@@ -79,6 +80,7 @@ public class JobTests : IDisposable
     private Server Serve()
     {
         var data = Path.GetTempFileName();
+        dataFiles.Add(data);
         File.WriteAllText(data, File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "sample-data.txt"))
             .Replace("http://127.0.0.1:8123/", Crl));
         var server = new Server(data) { Log = TextWriter.Null };
@@ -107,7 +109,11 @@ public class JobTests : IDisposable
 
     private static string Audits(Server server) => string.Join(",", server.Data.Rows("audit").Select(a => a[2]));
 
-    public void Dispose() => servers.ForEach(s => s.Stop());
+    public void Dispose()
+    {
+        servers.ForEach(s => s.Stop());
+        dataFiles.ForEach(File.Delete);
+    }
 
     [Fact]
     public void Startup_WithNoTenants_LogsInvalidConfigurationForBothJobs()
