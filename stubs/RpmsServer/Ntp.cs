@@ -17,7 +17,6 @@ namespace RpmsServer
     {
         private static readonly DateTime Epoch = new DateTime(1900, 1, 1, 0, 0, 0, DateTimeKind.Utc);
         private readonly UdpClient udp;
-        private volatile bool closed;
 
         /// <param name="address">A loopback address: 127.0.0.1 by default (tests use another, clear of a running stand-in).</param>
         public NtpResponder(string address = "127.0.0.1")
@@ -42,11 +41,7 @@ namespace RpmsServer
             }
         }
 
-        public void Dispose()
-        {
-            closed = true;
-            udp.Close();
-        }
+        public void Dispose() => udp.Close();
 
         private void Serve()
         {
@@ -55,8 +50,8 @@ namespace RpmsServer
                 var from = new IPEndPoint(IPAddress.Any, 0);
                 byte[] request;
                 try { request = udp.Receive(ref from); }
-                catch (Exception) when (!closed) { continue; }
-                catch (Exception) { return; }
+                catch (SocketException e) when (e.SocketErrorCode == SocketError.ConnectionReset) { continue; }
+                catch (Exception) { return; }   // closed, or the process is ending
                 if (request.Length < 48)
                     continue;
                 var reply = new byte[48];
@@ -70,8 +65,8 @@ namespace RpmsServer
                 foreach (var at in new[] { 16, 32, 40 })     // reference, receive and transmit timestamps
                     WriteTimestamp(reply, at, now);
                 try { udp.Send(reply, reply.Length, from); }
-                catch (Exception) when (!closed) { }
-                catch (Exception) { return; }
+                catch (SocketException) { }
+                catch (ObjectDisposedException) { return; }
             }
         }
 
