@@ -1,7 +1,8 @@
 /*
  * Stand-in for the RPMS server (not to be had here): one console server on 127.0.0.1 for every
  * client stand-in of this code base (stubs/BMXNet, and the host session in stubs/VueCentric).
- * Usage: RpmsServer <port> <data file>. Port 0 takes a free port; the port in use is printed.
+ * Usage: RpmsServer <port> <data file> [--ntp]. Port 0 takes a free port; the port in use is printed;
+ * --ntp also starts the NTP responder (Ntp.cs).
  *
  * Wire format (UTF-8, one message per line): fields joined by TAB and ended by LF; in a field '\'
  * is written "\\", TAB "\t", LF "\n" and CR "\r". Requests and their replies:
