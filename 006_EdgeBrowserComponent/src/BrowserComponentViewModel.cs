@@ -169,7 +169,7 @@ namespace EdgeBrowserComponent
         /// <summary>
         /// Command to go to the current address in the address bar
         /// </summary>
-        public ICommand GoToAddressCommand => GetCommand(nameof(GoToAddressCommand), () => ActiveEngine.NavigateTo(_formatAddress(Address)));
+        public ICommand GoToAddressCommand => GetCommand(nameof(GoToAddressCommand), () => NavigateTo(Address));
 
         /// <summary>
         /// Address to have the "Home" button navigate to
@@ -337,11 +337,8 @@ namespace EdgeBrowserComponent
             }
             else
             {
-                // Fall back to the Internet Explorer engine
-                _engine = BrowserType.InternetExplorer;
-                // The field is set directly, which bypasses the setter's ReloadEngine, so only the
-                // change notification is raised here.
-                NotifyPropertyChanged(nameof(Engine));
+                // Fall back to the Internet Explorer engine: the setter notifies and creates it.
+                Engine = BrowserType.InternetExplorer;
             }
         }
         
