@@ -1,0 +1,293 @@
+/*
+ * DaltaRix's jobs as the EHR host runs them: the host session stand-in, set to a site, user,
+ * patient and visit, talks to the RPMS stand-in server (in-process, free port, a copy of the
+ * sample data). The windows open under xvfb; a timer answers each one and closes it, taking the
+ * message boxes' text and the HTML that DetailHTML hands to its browser.
+ */
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Runtime.ExceptionServices;
+using System.Text.RegularExpressions;
+using System.Threading;
+using System.Windows.Forms;
+using CIA_CSS;
+using DaltaRix.Views;
+using FENLEVEL.VC.Common.VueCentric;
+using Xunit;
+
+namespace DaltaRix.Tests
+{
+    /// <summary>
+    /// The host: the RPMS stand-in server, and a UI thread (as the EHR host has one) on which the
+    /// session is set up and every test runs, since 005's Context binds the session to it.
+    /// </summary>
+    public class HostFixture : IDisposable
+    {
+        private readonly string dataFile = Path.GetTempFileName();
+        private Control ui;
+
+        public HostFixture()
+        {
+            File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "sample-data.txt"), dataFile, true);
+            Server = new RpmsServer.Server(dataFile) { Log = TextWriter.Null };
+            Server.Start(0);
+            Environment.SetEnvironmentVariable("RPMS_SERVER", "127.0.0.1:" + Server.Port);
+            Environment.SetEnvironmentVariable("RPMS_SIGNON", "CIAV;EHR1234;EHR1234!");
+            using (var ready = new ManualResetEventSlim())
+            {
+                var thread = new Thread(() =>
+                {
+                    ui = new Control();
+                    ui.CreateControl();
+                    ready.Set();
+                    Application.Run();
+                }) { IsBackground = true };
+                thread.SetApartmentState(ApartmentState.STA);
+                thread.Start();
+                ready.Wait();
+            }
+            Ui(() => SetContext("101", "5001", "2"));
+        }
+
+        public RpmsServer.Server Server { get; }
+
+        public CSS_SessionClass Session => (CSS_SessionClass)new CSS_ServerClass().Session;
+
+        public void SetContext(string dfn, string visit, string duz)
+        {
+            Session.SetSite("8001");
+            Session.SetUser(duz);
+            Session.SetPatient(dfn);
+            Session.SetEncounter(visit);
+        }
+
+        /// <summary>Runs the action on the host's UI thread; what it throws is thrown here.</summary>
+        public void Ui(Action action)
+        {
+            Exception error = null;
+            ui.Invoke(new Action(() =>
+            {
+                try { action(); }
+                catch (Exception e) { error = e; }
+            }));
+            if (error != null)
+                ExceptionDispatchInfo.Capture(error).Throw();
+        }
+
+        public void Dispose()
+        {
+            Ui(() =>
+            {
+                Session.Disconnect();
+                Application.ExitThread();
+            });
+            Server.Stop();
+            File.Delete(dataFile);
+        }
+    }
+
+    public class BEHeRxSupportServiceTests : IClassFixture<HostFixture>
+    {
+        private const string Sent = "A request for Medication History has been sent.";
+        private readonly HostFixture host;
+
+        public BEHeRxSupportServiceTests(HostFixture host)
+        {
+            this.host = host;
+        }
+
+        private static string Response => File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "medhistory-response.xml"));
+
+        private List<string[]> Requests => host.Server.Data.Rows("apsp-mhreq").ToList();
+
+        [Fact]
+        public void RequestMedHistory_OkSendsRequestBuiltFromContext()
+        {
+            int before = Requests.Count;
+            DateTime start = default(DateTime), end = default(DateTime);
+            var said = Run(() => Assert.True(new BEHeRxSupportService().RequestMedHistory("101", "2")), form =>
+            {
+                start = ((DateTimePicker)form.Controls.Find("dtpStart", true)[0]).Value;
+                end = ((DateTimePicker)form.Controls.Find("dtpEnd", true)[0]).Value;
+                ((Button)form.Controls.Find("btnOk", true)[0]).PerformClick();
+            });
+
+            Assert.Equal(DateTime.Today.AddDays(-180), start.Date);
+            Assert.Equal(DateTime.Today, end.Date);
+            Assert.Equal(new[] { Sent }, said);
+            Assert.Equal(before + 1, Requests.Count);
+            var request = Requests.Last();
+            Assert.Equal(new[] { "101", "2" }, request.Skip(1).Take(2));
+            foreach (var value in new[] { "<LastName>DEMO</LastName>", "<FirstName>PATIENT</FirstName>", "<AddressLine1>100 MAIN STREET</AddressLine1>",
+                "<StateProvince>MO</StateProvince>", "<CardholderID>ABC123456</CardholderID>", "<NPI>1234567893</NPI>",
+                "<LastName>PROVIDER</LastName>", "<BusinessName>DEMO INDIAN HOSPITAL</BusinessName>", "<Number>8165550199</Number>" })
+                Assert.Contains(value, request[5]);
+        }
+
+        [Theory]
+        [InlineData("101", "btnCancel", null)]
+        [InlineData("102", "btnOk", "The following error occurred during the request:\r\n\r\nMed history consent is not on file for patient 102.")]
+        public void RequestMedHistory_CancelOrRefusalStoresNothing(string patient, string button, string message)
+        {
+            int before = Requests.Count;
+            var said = Run(() => new BEHeRxSupportService().RequestMedHistory(patient, "2"),
+                form => ((Button)form.Controls.Find(button, true)[0]).PerformClick());
+
+            Assert.Equal(message == null ? new string[0] : new[] { message }, said);
+            Assert.Equal(before, Requests.Count);
+        }
+
+        [Fact]
+        public void DisplayMedHistory_CompleteShowsFullHistoryHtml()
+        {
+            string html = null;
+            Run(() => Assert.True(new BEHeRxSupportService().DisplayMedHistory(7, Response)), form => html = Html(form));
+
+            Assert.Contains("DEMO, PATIENT", html);
+            Assert.Matches(@"<td>\d+ years</td>", html);
+            Assert.Contains("LISINOPRIL 10 MG TABLET", html);
+            Assert.Contains("METFORMIN 500 MG TABLET", html);
+        }
+
+        [Fact]
+        public void DisplayMedHistory_SummaryOpensListWindow()
+        {
+            Form shown = null;
+            Run(() => new BEHeRxSupportService().DisplayMedHistory(7, Response, Constants.ReportType.Summary), form => shown = form);
+
+            var items = Assert.IsType<SSMedHistoryDisplay>(shown).Controls.OfType<ListBox>().Single().Items.Cast<string>().ToArray();
+            Assert.Equal(2, items.Length);
+            Assert.StartsWith("LISINOPRIL 10 MG TABLET", items[0]);
+            Assert.StartsWith("METFORMIN 500 MG TABLET", items[1]);
+        }
+
+        [Theory]
+        [InlineData("101", "5001", "2", 1, true, true, true)]
+        [InlineData("101", "5001", "3", 3, true, false, true)]
+        [InlineData("102", "5003", "3", 2, false, true, false)]
+        public void Answers_FollowServerData(string dfn, string visit, string duz, int reqIen, bool consent, bool changed, bool access)
+        {
+            host.Ui(() =>
+            {
+                host.SetContext(dfn, visit, duz);
+                try
+                {
+                    var service = new BEHeRxSupportService();
+                    Assert.Equal(consent, service.IsConsentAvailable(dfn));
+                    Assert.Equal(changed, service.HasEligPatientDifferences(reqIen));
+                    Assert.Equal(access, service.HasMedHistoryAccess());
+                }
+                finally
+                {
+                    host.SetContext("101", "5001", "2");
+                }
+            });
+        }
+
+        [Fact]
+        public void DisplayEligPatientDifferences_MarksChangedValues()
+        {
+            var captions = new List<string>();
+            Run(() => new BEHeRxSupportService().DisplayEligPatientDifferences(1), form => captions.Add(form.Text));
+            Assert.Equal(new[] { "Differences" }, captions);
+
+            // Mono's browser keeps no DocumentText: the same XML and stylesheet through DetailHTML's file mode.
+            string one = Differences(1), two = Differences(2);
+            Assert.Equal("Last Name|DEMO|DEMOS|Different", Row(one, "Last Name"));
+            Assert.Equal("Address|100 MAIN STREET|22 ELM STREET|Different", Row(one, "Address"));
+            Assert.Equal("First Name|PATIENT|PATIENT|", Row(one, "First Name"));
+            Assert.Contains("ABC HEALTH PLAN", one);
+            Assert.Equal(2, Regex.Matches(two, "<h3>Subscriber").Count);
+            Assert.Equal("City|KANSAS CITY|OVERLAND PARK|Different", Row(two, "City"));
+            Assert.Equal("Date of Birth|19850314|19850413|Different", Row(two.Substring(two.LastIndexOf("<h3>")), "Date of Birth"));
+        }
+
+        private string Differences(int reqIen)
+        {
+            string html = null;
+            Run(() => DetailHTML.Execute("Differences", new BEHeRxSupportService().CreatePatDemoDifferencesXML(reqIen), Constants.Files.XSLSUBSCRIBER, Constants.GenerateHTMLType.File),
+                form => html = Html(form));
+            return html;
+        }
+
+        [Fact]
+        public void DisplayEligPatientDifferences_WithoutResponseSaysInsufficientData()
+        {
+            var said = Run(() => new BEHeRxSupportService().DisplayEligPatientDifferences(3));
+
+            Assert.Equal(new[] { "There is insufficient data to create report.\r\n\r\nPlease contact your support team." }, said);
+        }
+
+        [Fact]
+        public void Dispose_ReleasesHostObjects()
+        {
+            var instance = typeof(Context).GetField("_instance", BindingFlags.NonPublic | BindingFlags.Static);
+            host.Ui(() =>
+            {
+                Assert.Equal(101, Context.Patient.Handle);
+
+                // Under Mono, ReleaseAll's log line loads WPF (005's LogService) and throws before the release.
+                var error = Record.Exception(() => new BEHeRxSupportService().Dispose());
+
+                if (error == null)
+                    Assert.Null(instance.GetValue(null));
+                else
+                    Assert.Contains("VCInit.ReleaseAll", error.StackTrace);
+            });
+        }
+
+        /// <summary>
+        /// Runs the action while a timer hands each window it opens once to answer (a message box:
+        /// its text is kept) and then closes it. Returns the message boxes' texts.
+        /// </summary>
+        private List<string> Run(Action action, Action<Form> answer = null)
+        {
+            var said = new List<string>();
+            var seen = new HashSet<Form>();
+            host.Ui(() =>
+            {
+                using (var timer = new System.Windows.Forms.Timer { Interval = 100 })
+                {
+                    timer.Tick += (s, e) =>
+                    {
+                        foreach (var form in Application.OpenForms.Cast<Form>().Where(seen.Add).ToList())
+                        {
+                            var text = form.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance);
+                            if (text != null)
+                            {
+                                said.Add((string)text.GetValue(form));
+                                form.Close();
+                                continue;
+                            }
+                            // Answered after this tick, so the timer goes on to the windows it opens.
+                            form.BeginInvoke(new Action(() =>
+                            {
+                                answer?.Invoke(form);
+                                form.Close();
+                            }));
+                        }
+                    };
+                    timer.Start();
+                    action();
+                }
+            });
+            return said;
+        }
+
+        /// <summary>The HTML a DetailHTML window in file mode shows: its temporary file.</summary>
+        private static string Html(Form form)
+        {
+            return File.ReadAllText((string)typeof(DetailHTML).GetField("_tmpPath", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(form));
+        }
+
+        /// <summary>A table row's cells joined by '|', found by its first cell.</summary>
+        private static string Row(string html, string label)
+        {
+            var row = Regex.Match(html, @"<tr[^>]*>\s*<td>" + label + @"</td>.*?</tr>", RegexOptions.Singleline).Value;
+            return string.Join("|", Regex.Matches(row, @"<td>(.*?)</td>", RegexOptions.Singleline).Cast<Match>().Select(m => m.Groups[1].Value.Trim()));
+        }
+    }
+}
