@@ -157,7 +157,7 @@ namespace CDACommon.Document {
         /// XML and would otherwise discard the new order before it is saved.
         /// </summary>
         private void _sectionOrderChangeTimer_Elapsed(object sender, ElapsedEventArgs e) {
-            _dispatcher.Invoke(new Action(() => {
+            _dispatcher.BeginInvoke(DispatcherPriority.Normal, new Action(() => {
                 this.UpdatePreferences();
                 this.RecalculateState();
             }));

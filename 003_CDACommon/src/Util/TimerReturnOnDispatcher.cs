@@ -16,7 +16,7 @@ namespace CDACommon.Util {
             Timer timer = null;
             timer = new Timer(_ => {
                 timer.Dispose();
-                _dispatcher.BeginInvoke(new Action(() => {
+                _dispatcher.BeginInvoke(DispatcherPriority.Normal, new Action(() => {
                     if (_timer == timer) {
                         _timer = null;
                         action();
