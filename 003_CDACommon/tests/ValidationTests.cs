@@ -42,6 +42,7 @@ namespace CDACommon.Tests
                 // The finding points back into the document.
                 var missingText = report.ValidationFailures.First(x => x.ID == "a-ccda-section-text");
                 Assert.Contains("<title>Allergies</title>", missingText.ActualDocumentXml);
+                Assert.Equal("/ClinicalDocument/component/structuredBody/component[1]/section", missingText.Location);
             }
         }
 

@@ -52,7 +52,7 @@ namespace CDACommon.Validation
             _nsMan = nsMan;
         }
 
-        private static Regex _locationFormatter = new Regex(@"\*\[local-name\(\)='(.*?)'\]", RegexOptions.Compiled);
+        private static Regex _locationFormatter = new Regex(@"\*\[local-name\(\)='([^']*)'(?: and namespace-uri\(\)='[^']*')?\]", RegexOptions.Compiled);
 
         private string _actualDocumentXml;
 
@@ -152,7 +152,8 @@ namespace CDACommon.Validation
         }
 
         /// <summary>
-        ///     Location values use *[local-name()='name'] steps, which make very long annoying location
+        ///     Location values use *[local-name()='name'] steps (the XSLT 1.0 skeleton adds " and
+        ///     namespace-uri()='...'"), which make very long annoying location
         ///     values to read. For display, each such step is replaced by the plain element name.
         /// </summary>
         private static string FormatDisplayLocation(string location)
