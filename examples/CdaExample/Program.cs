@@ -46,8 +46,8 @@ namespace CdaExample
 
             // Last section first, first section hidden; saved, then loaded into the view model.
             var prefs = flat.Preferences;
-            prefs.Sections.Last().OrderIndex = -1;
-            prefs.Sections.First().IsVisible = false;
+            prefs.Sections.Single(p => p.SectionID == flat.Sections.Last().SectionID).OrderIndex = -1;
+            prefs.Sections.Single(p => p.SectionID == flat.Sections.First().SectionID).IsVisible = false;
             SectionPreferencePersistence.SavePreferences(prefs);
             flat.RecalculateState(SectionPreferencePersistence.GetPreferences());
             PrintSections("After saving a reordered preference", flat);
