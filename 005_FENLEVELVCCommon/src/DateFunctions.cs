@@ -250,7 +250,8 @@ namespace FENLEVEL.VC.Common
                 // gives NullDateTime.
                 string d = fmDate.ToString();
                 dt = new DateTime(Convert.ToInt32(d.Substring(0, 3)) + 1700, Convert.ToInt32(d.Substring(3, 2)), Convert.ToInt32(d.Substring(5, 2)));
-                   
+                if (d.Length == 9 || d.Length == 11)
+                    d = d + 0; // trailing zeros were dropped: "3240115.103" is 10:30
                 if (d.Length >= 10)
                     dt = dt.AddHours(Convert.ToDouble(d.Substring(8, 2)));
                 if (d.Length >= 12)
@@ -432,13 +433,9 @@ namespace FENLEVEL.VC.Common
             DateTime dtValue;
             // Values shaped like a FileMan date take the numeric branch, and everything else is
             // parsed as ordinary text.
-            if (date.Length == 7 || (date.Length > 6 && date[6] == '.'))
+            if (date.Length == 7 || (date.Length > 7 && date[7] == '.'))
             {
-                // Adding 17000000 turns the three-digit year offset into a four-digit year
-                // (3030126 becomes 20030126), and the multiplication moves the six time digits
-                // into the integer part.
-                date = date = ((DateFunctions.FMDateStrToFMDate(date) + 17000000) * 1000000).ToString();
-                dtValue = Convert.ToDateTime(date.Substring(1, 4) + date.Substring(5, 2) + date.Substring(7, 2) + "." + date.Substring(9, 2) + date.Substring(11, 2) + date.Substring(13, 2));
+                dtValue = FMStringToDate(date);
             }
             else
             {
@@ -468,7 +465,7 @@ namespace FENLEVEL.VC.Common
             try
             {
                 System.Globalization.DateTimeFormatInfo dti = new System.Globalization.DateTimeFormatInfo();
-                int i = 0;
+                int i = 1;
                 // Expects text such as "26-Jan-2003": the second '-' piece is matched against the
                 // abbreviated month names of a new DateTimeFormatInfo, which are the invariant
                 // English names.
@@ -492,10 +489,7 @@ namespace FENLEVEL.VC.Common
                     string tp = MFunctions.Piece(item, " ", 2, 99);
                     int days = Utility.StrToIntDef(MFunctions.Piece(dp, "-"), 0);
                     int year = Utility.StrToIntDef(MFunctions.Piece(dp, "-", 3), 0);
-                    dateTime = Convert.ToDateTime(0);
-                    dateTime = dateTime.AddYears(year);
-                    dateTime = dateTime.AddMonths(mi);
-                    dateTime = dateTime.AddDays(days);
+                    dateTime = new DateTime(year, mi, days);
                     if (tp.Length > 0)
                         dateTime = dateTime.Date.AddMilliseconds(Convert.ToDouble(tp));
                     return true;
@@ -509,9 +503,9 @@ namespace FENLEVEL.VC.Common
 
         public static bool IsDate(string dateTimeS, ref DateTime dateTime)
         {
-            // Any result other than NullDateTime counts as a date. Convert.ToDateTime returns that
-            // value for a null string, which then falls back to IsDate2.
-            dateTime = Convert.ToDateTime(dateTimeS);
+            // Any result other than NullDateTime counts as a date. Text TryParse can't read (null
+            // included) leaves NullDateTime and falls back to IsDate2.
+            DateTime.TryParse(dateTimeS, out dateTime);
             if (dateTime.CompareTo(NullDateTime) != 0)
                 return true;
             return IsDate2(dateTimeS, ref dateTime);

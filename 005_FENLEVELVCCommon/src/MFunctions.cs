@@ -286,8 +286,8 @@ namespace FENLEVEL.VC.Common
         // n.b. Since the source string is passed by reference, its contents are changed when the string value goes out of scope
         public static void SetPiece(ref string source, string delimiter, string value, int first = 0, int last = 0)
         {
-            // A last of NoVal collapses the range to the single piece first.
-            if (last == NoVal) last = first;
+            // A last of NoVal or 0 (not given) collapses the range to the single piece first.
+            if (last == NoVal || last == 0) last = first;
             if (first < 1) first = 1;
             if (first > last) return;
             // s1 holds the pieces before the target and s2 the pieces after it. Everything between
@@ -297,7 +297,7 @@ namespace FENLEVEL.VC.Common
             // Pads with delimiters when the source has too few pieces. Setting piece 3 of "A"
             // gives 3-1=2 delimiters, so the result is "A^^X". Replacing piece 2 of "A^B^C" gives
             // "A^X^C".
-            int count = first - PieceCount(s1, delimiter);
+            int count = first - Math.Max(PieceCount(s1, delimiter), 1);
             if (s2.Length > 0)
                 s2 = delimiter + s2; // Insert before
             source = s1 + RepeatStr(delimiter, count) + value + s2;
@@ -310,7 +310,7 @@ namespace FENLEVEL.VC.Common
         public static string Xlate(string source, string from, string to = "")
         {
             if (string.IsNullOrEmpty(source)) return "";
-            if (string.IsNullOrEmpty(from)) return "";
+            if (string.IsNullOrEmpty(from)) return source;
             if (to == null) to = "";
 
             StringBuilder SourceSb = new StringBuilder(source);

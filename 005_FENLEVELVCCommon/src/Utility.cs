@@ -99,11 +99,11 @@ namespace FENLEVEL.VC.Common
         public static char CharAt(string str, int pos)
         {
             // Returns NUL for a null or empty string, or when pos is below 1 or above Length;
-            // otherwise the character at index pos of the string. CommandLineParam calls it with
-            // pos 1 to look for a '-' or '/' prefix.
+            // otherwise the character at 1-based position pos. CommandLineParam calls it with
+            // pos 2 to look for a doubled '-' or '/' prefix.
             if (string.IsNullOrEmpty(str)) return '\x0';
             if (pos < 1 | pos > str.Length) return '\x0';
-            return str[pos];
+            return str[pos - 1];
         }
 
         /// <summary>
@@ -125,7 +125,7 @@ namespace FENLEVEL.VC.Common
             for (int i = 1; i <= parms.Length - 1; i++)
             {
                 string sParam = parms[i];
-                if (CharAt(sParam, 1) == '-' | CharAt(sParam, 1) == '/') sParam = sParam.Remove(1, 1);
+                if (CharAt(sParam, 2) == '-' | CharAt(sParam, 2) == '/') sParam = sParam.Remove(1, 1);
                 // Colons become equals signs and one '=' is appended, so IndexOf always finds a
                 // separator even for a bare switch; either ':' or '=' can therefore separate name
                 // from value.
@@ -136,7 +136,7 @@ namespace FENLEVEL.VC.Common
                 // 'caption', and the first matching argument wins.
                 if (key.StartsWith(name))
                 {
-                    s = MFunctions.Xlate(sParam.Substring(eqpos + 1, int.MaxValue), "\"", "");
+                    s = MFunctions.Xlate(sParam.Substring(Math.Min(eqpos + 1, sParam.Length)), "\"", "");
                     break;
                 }
             }
@@ -204,7 +204,7 @@ namespace FENLEVEL.VC.Common
         {
             // Entries are converted through ToString and MixedCase and stored back in place as
             // strings.
-            for (int i = 0; i < list.Count - 1; i++)
+            for (int i = 0; i < list.Count; i++)
                 list[i] = list[i].ToString().Replace(list[i].ToString(), MixedCase(list[i].ToString()));
         }
 
@@ -833,11 +833,12 @@ namespace FENLEVEL.VC.Common
                     {
                         break;
                     }
-                    // A break found after position 0 ends the current line, and the two-character
-                    // CRLF is skipped. Text with no further break becomes the last line.
+                    // A break ends the current line (an empty one when the break comes first), and
+                    // the two-character CRLF is skipped. Text with no further break becomes the
+                    // last line.
                     int loc = text.IndexOf(CRLF);
                     // "CRLF" char found somewhere in remaining not-yet-parsed data
-                    if (loc > 0)
+                    if (loc >= 0)
                     {
                         // found CRLF somwhere past beginning of string
                         line = text.Substring(0, loc);
@@ -1301,7 +1302,7 @@ namespace FENLEVEL.VC.Common
                         // Otherwise the next lineWidth characters become a line. Example with
                         // width 5: CRLF followed by 'abcde' gives ' ' and then 'abcde'.
                         string printLine = tempTextToFormat.Substring(0, lineWidth);
-                        tempTextToFormat = tempTextToFormat.Length > lineWidth ? tempTextToFormat.Substring(lineWidth + 1) : "";
+                        tempTextToFormat = tempTextToFormat.Length > lineWidth ? tempTextToFormat.Substring(lineWidth) : "";
                         printLineList.Add(printLine);
                     }
                     else
@@ -1463,11 +1464,11 @@ namespace FENLEVEL.VC.Common
             {
                 // Both COM references are released here, after a normal return, an early null
                 // return or an error alike.
-                if (session != null)
+                if (session != null && Marshal.IsComObject(session))
                 {
                     Marshal.ReleaseComObject(session);
                 }
-                if (site != null)
+                if (site != null && Marshal.IsComObject(site))
                 {
                     Marshal.ReleaseComObject(site);
                 }
@@ -1506,7 +1507,7 @@ namespace FENLEVEL.VC.Common
             }
             finally
             {
-                if (user != null)
+                if (user != null && Marshal.IsComObject(user))
                 {
                     Marshal.ReleaseComObject(user);
                 }

@@ -76,7 +76,7 @@ namespace FENLEVEL.VC.Common
         {
             // Because the service field is static, finalizing any one instance releases the COM
             // object for everyone. The next VCPrintService call fetches it again.
-            if (FPrintService != null)
+            if (FPrintService != null && System.Runtime.InteropServices.Marshal.IsComObject(FPrintService))
                 System.Runtime.InteropServices.Marshal.ReleaseComObject(FPrintService);
             FPrintService = null;
         }
@@ -216,6 +216,7 @@ namespace FENLEVEL.VC.Common
             _printFont = new Font("Arial", 10);
 
             _printDoc.DocumentName = pageTitle;
+            _printDoc.PrintPage -= PrintDoc_PrintPage;
             _printDoc.PrintPage += PrintDoc_PrintPage;
             // Print runs the page loop on this thread and raises PrintPage once per page until
             // HasMorePages is false.

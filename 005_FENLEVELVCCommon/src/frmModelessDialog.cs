@@ -190,6 +190,7 @@ namespace FENLEVEL.VC.Common
             int close;
             int junk;
             frmModelessDialog fm = new frmModelessDialog();
+            fm.Text = title;
             
             // msg is known to be non-empty here, so the message is always what is appended. DlgMsg
             // is shared by all calls on this instance and is cleared again after the text is

@@ -325,8 +325,12 @@ namespace CIA_CSS
 		/// <summary>The reply's lines as comma text: a line holding a space, comma or quote is quoted, its quotes doubled.</summary>
 		public virtual string CallRPCList(string RPCName, object Params)
 		{
-			return string.Join(",", _lines(this.CallRPC(RPCName, Params))
-				.Select(l => l.IndexOfAny(new[] { ' ', ',', '"' }) < 0 ? l : "\"" + l.Replace("\"", "\"\"") + "\""));
+			return _commaText(_lines(this.CallRPC(RPCName, Params)));
+		}
+
+		private static string _commaText(string[] lines)
+		{
+			return string.Join(",", lines.Select(l => l.IndexOfAny(new[] { ' ', ',', '"' }) < 0 ? l : "\"" + l.Replace("\"", "\"\"") + "\""));
 		}
 
 		/// <summary>The reply's lines joined by CR LF.</summary>
@@ -371,7 +375,8 @@ namespace CIA_CSS
 		}
 
 		/// <summary>
-		/// Starts the call on a worker thread and returns its handle at once. The reply goes to
+		/// Starts the call on a worker thread and returns its handle at once. The reply (PlainText:
+		/// its lines joined by CR LF; otherwise a one-line reply as it is, more lines as comma text) goes to
 		/// CallBack and the RPCCallback event (an error to RPCCallbackError) on the caller's
 		/// synchronization context when it has one; an aborted call reports nothing.
 		/// </summary>
@@ -385,7 +390,8 @@ namespace CIA_CSS
 				Exception error = null;
 				try
 				{
-					data = this.CallRPC(RPCName, Params);
+					var lines = _lines(this.CallRPC(RPCName, Params));
+					data = PlainText ? string.Join("\r\n", lines) : lines.Length > 1 ? _commaText(lines) : lines.FirstOrDefault() ?? "";
 				}
 				catch (Exception ex)
 				{

@@ -3,7 +3,7 @@
  * Blocking calls run on the caller's thread. They log their name, type and arguments through a
  * performance token and raise a shared flag while they run. The single background thread waits
  * while that flag is set before taking its next queued entry. Asynchronous calls register a
- * handler under the handle the session returns and drop it when the result arrives. A shutdown
+ * handler under the handle the session returns and drop it when the result or error arrives. A shutdown
  * event sets a flag that stops new background entries and makes the loop empty the queue, pass
  * every registered handle to CallRPCAbort and exit.
  */
@@ -316,8 +316,8 @@ namespace FENLEVEL.VC.Common.VueCentric {
                     _handlers.Remove(handler.Handle); 
                     callback(handler.Handle, d);
                 };
-                // errorHandler may be null and is stored as given.
-                handler.ErrorHandler = errorHandler;
+                // errorHandler may be null; the registration is dropped on an error as on a result.
+                handler.ErrorHandler = (h, c, t) => { _handlers.Remove(handler.Handle); errorHandler?.Invoke(h, c, t); };
                 handler.Handle = Context.Session.CallRPCAsync(rpc, args, handler, false);
                 // Dictionary.Add throws ArgumentException if the session returns a handle that is
                 // already registered.
@@ -349,7 +349,7 @@ namespace FENLEVEL.VC.Common.VueCentric {
                     _handlers.Remove(handler.Handle); 
                     callback(d);
                 };
-                handler.ErrorHandler = errorHandler;
+                handler.ErrorHandler = (h, c, t) => { _handlers.Remove(handler.Handle); errorHandler?.Invoke(h, c, t); };
                 handler.Handle = Context.Session.CallRPCAsync(rpc, args, handler, false);
                 _handlers.Add(handler.Handle, handler);
                 return handler.Handle;
@@ -378,7 +378,7 @@ namespace FENLEVEL.VC.Common.VueCentric {
                     var strArray = _getList(d);
                     callback(handler.Handle, strArray);
                 };
-                handler.ErrorHandler = errorHandler;
+                handler.ErrorHandler = (h, c, t) => { _handlers.Remove(handler.Handle); errorHandler?.Invoke(h, c, t); };
                 handler.Handle = Context.Session.CallRPCAsync(rpc, args, handler, false);
                 _handlers.Add(handler.Handle, handler);
                 return handler.Handle;
@@ -406,7 +406,7 @@ namespace FENLEVEL.VC.Common.VueCentric {
                     var strArray = _getList(d);
                     callback(strArray);
                 };
-                handler.ErrorHandler = errorHandler;
+                handler.ErrorHandler = (h, c, t) => { _handlers.Remove(handler.Handle); errorHandler?.Invoke(h, c, t); };
                 handler.Handle = Context.Session.CallRPCAsync(rpc, args, handler, false);
                 _handlers.Add(handler.Handle, handler);
                 return handler.Handle;
