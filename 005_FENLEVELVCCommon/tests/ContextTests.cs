@@ -124,6 +124,7 @@ namespace FENLEVEL.VC.Common.Tests
         [Fact]
         public void RpcClient_BackgroundCalls_RunInOrder_AndCancel()
         {
+            Host.Ui(() => Context.Session);   // the session is bound to the UI thread first, as in the host
             var results = new List<string>();
             RpcClient.BackgroundCallString("CIAVMRPC GETPAR", r => results.Add(r), "CIAV DEMO GREETING", "SYS");
             RpcClient.BackgroundCallList("CIAVMRPC GETPARLI", r => results.Add(string.Join("|", r)), "CIAV DEMO COLORS");

@@ -61,6 +61,12 @@ namespace EhrHost
 				return 2;
 			}
 
+			// Under Mono the WPF-bound MessageService can't load. Touching it once makes Mono mark it
+			// failed, so 005 methods that name it only on an error path (RpcClient's background loop,
+			// DesignModeTracker's handler) still compile; that error path itself throws.
+			try { System.Runtime.CompilerServices.RuntimeHelpers.RunClassConstructor(typeof(FENLEVEL.VC.Common.Service.Message.MessageService).TypeHandle); }
+			catch (Exception) { }
+
 			// The host's part: its session, its context and its services.
 			Session = (CSS_SessionClass)new CSS_ServerClass().Session;
 			Session.SetSite(_option(options, "site", "8001"));
