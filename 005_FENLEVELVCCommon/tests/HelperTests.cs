@@ -141,7 +141,7 @@ namespace FENLEVEL.VC.Common.Tests
         {
             // The test host's own command line holds switches such as --port NNNN.
             var args = Environment.GetCommandLineArgs();
-            var sw = args.Skip(1).First(a => a.StartsWith("-") || a.StartsWith("/"));
+            var sw = args.Skip(1).FirstOrDefault(a => a.StartsWith("-") || a.StartsWith("/")) ?? "--none";
             Assert.Equal("none", Utility.CommandLineParam(sw.TrimStart('-', '/').Split(':', '=')[0], "none"));
             Assert.Equal("none", Utility.CommandLineParam("no-such-switch", "none"));
         }
