@@ -83,7 +83,7 @@ namespace FENLEVEL.VC.Common.Tests
                 Assert.Equal("1", RpcClient.CallString("CIAVMRPC SETPAR", "CIAV DEMO COUNT", "42", "USR"));
                 Assert.Equal(42, RpcClient.CallInt("CIAVMRPC GETPAR", "CIAV DEMO COUNT"));
                 Assert.Equal("", RpcClient.CallString("CIAVMRPC GETPAR", "CIAV NOT SET"));
-                var error = Assert.Throws<InvalidOperationException>(() => RpcClient.CallString("NO SUCH RPC"));
+                var error = Assert.Throws<IndianHealthService.BMXNet.BMXNetException>(() => RpcClient.CallString("NO SUCH RPC"));
                 Assert.Contains("doesn't exist", error.Message);
             });
         }

@@ -19,6 +19,9 @@ using System.Net.Sockets;
 using System.Text;
 using System.Threading;
 
+// The host session stand-in (stubs/VueCentric) sends its RPCs with several parameters through Send.
+[assembly: System.Runtime.CompilerServices.InternalsVisibleTo("VueCentric")]
+
 namespace IndianHealthService.BMXNet
 {
     public class BMXNetException : Exception

@@ -6,7 +6,9 @@
  * CSS_SessionClass keeps its state in plain members: named parameters, registered objects and
  * services, event subscribers, traces, and the current patient, encounter, site and user. Every
  * server call goes through CallRPC (the typed CallRPC* methods and CallRPCAsync convert its text),
- * which sends it to the RPMS stand-in server (see Broker.cs for the address and sign-on settings);
+ * which sends it to the RPMS stand-in server through the broker client stand-in (stubs/BMXNet); the
+ * server's address comes from RPMS_SERVER ("127.0.0.1:port") and the sign-on codes from RPMS_SIGNON
+ * ("namespace;access code;verify code"), environment variables or application settings of those names;
  * the session connects on its first call. A list parameter goes as one field, its lines joined by
  * LF; a list reply comes back as comma text. SetPatient, SetEncounter, SetUser and SetSite (the
  * host's part) look the context up on the server; a patient or encounter change fires
@@ -15,9 +17,11 @@
  */
 using System;
 using System.Collections.Generic;
+using System.Configuration;
 using System.Diagnostics;
 using System.Globalization;
 using System.Linq;
+using IndianHealthService.BMXNet;
 using System.Runtime.InteropServices;
 using System.Text;
 using System.Threading;
@@ -136,7 +140,7 @@ namespace CIA_CSS
 		private readonly HashSet<int> _aborted = new HashSet<int>();
 		private int _lastHandle;
 		private int _contextChanges;
-		private Broker _broker;
+		private BMXNetBroker _broker;
 		private Timer _poll;
 
 		public CSS_SessionClass()
@@ -192,20 +196,12 @@ namespace CIA_CSS
 		public virtual bool Connect(string HostName)
 		{
 			var parts = (HostName ?? "").Split(':');
-			var signOn = (Broker.Setting("RPMS_SIGNON") ?? "").Split(';');
+			var signOn = (_setting("RPMS_SIGNON") ?? "").Split(';');
 			lock (_lock)
 			{
 				this.Disconnect();
-				var broker = new Broker(parts[0], parts.Length > 1 ? int.Parse(parts[1]) : 0);
-				try
-				{
-					broker.Send("SIGNON", signOn[0], signOn.Length > 1 ? signOn[1] : "", signOn.Length > 2 ? signOn[2] : "");
-				}
-				catch
-				{
-					broker.Dispose();
-					throw;
-				}
+				var broker = BMXNetBroker.CreateSocketBroker();
+				broker.Open(parts[0], parts.Length > 1 ? int.Parse(parts[1]) : 0, signOn[0], signOn.Length > 1 ? signOn[1] : "", signOn.Length > 2 ? signOn[2] : "", 30000, 30000);
 				_broker = broker;
 				this.HostName = parts[0];
 				this.HostAddress = parts[0];
@@ -224,7 +220,7 @@ namespace CIA_CSS
 			{
 				_poll?.Dispose();
 				_poll = null;
-				_broker?.Dispose();
+				_broker?.Close();
 				_broker = null;
 				this.HostName = "";
 				this.HostAddress = "";
@@ -233,12 +229,18 @@ namespace CIA_CSS
 		}
 
 		/// <summary>The connection to the server, made on first use from the RPMS_SERVER setting.</summary>
-		private Broker _server()
+		/// <summary>The setting from the environment, else from the application settings; null when neither has it.</summary>
+		private static string _setting(string name)
+		{
+			return Environment.GetEnvironmentVariable(name) ?? ConfigurationManager.AppSettings[name];
+		}
+
+		private BMXNetBroker _server()
 		{
 			lock (_lock)
 			{
 				if (_broker == null)
-					this.Connect(Broker.Setting("RPMS_SERVER") ?? throw new InvalidOperationException("The session is not connected: set RPMS_SERVER to the RPMS server's host:port."));
+					this.Connect(_setting("RPMS_SERVER") ?? throw new InvalidOperationException("The session is not connected: set RPMS_SERVER to the RPMS server's host:port."));
 				return _broker;
 			}
 		}
