@@ -21,6 +21,8 @@ using System.Threading;
 
 // The host session stand-in (stubs/VueCentric) sends its RPCs with several parameters through Send.
 [assembly: System.Runtime.CompilerServices.InternalsVisibleTo("VueCentric")]
+// The RPMS stand-in server reads and writes the same wire format with Escape/Unescape.
+[assembly: System.Runtime.CompilerServices.InternalsVisibleTo("RpmsServer")]
 
 namespace IndianHealthService.BMXNet
 {

@@ -5,7 +5,8 @@
  * --ntp also starts the NTP responder (Ntp.cs).
  *
  * Wire format (UTF-8, one message per line): fields joined by TAB and ended by LF; in a field '\'
- * is written "\\", TAB "\t", LF "\n" and CR "\r". Requests and their replies:
+ * is written "\\", TAB "\t", LF "\n" and CR "\r" (the broker client's Escape/Unescape, shared).
+ * Requests and their replies:
  *   SIGNON ns access verify -> OK duz       (checked against the "user" rows; a wrong code: ERR message)
  *   RPC name param...       -> OK result    (an unknown RPC, a call before sign-on or a failure: ERR message)
  *   SUB name / UNSUB name   -> OK 0
@@ -24,6 +25,7 @@ using System.Net.Sockets;
 using System.Reflection;
 using System.Text;
 using System.Threading;
+using IndianHealthService.BMXNet;
 
 namespace RpmsServer
 {
@@ -176,7 +178,7 @@ namespace RpmsServer
                     string line;
                     while ((line = reader.ReadLine()) != null)
                     {
-                        var fields = line.Split('\t').Select(Unescape).ToArray();
+                        var fields = line.Split('\t').Select(BMXNetBroker.Unescape).ToArray();
                         string[] reply;
                         try
                         {
@@ -186,7 +188,7 @@ namespace RpmsServer
                         {
                             reply = new[] { "ERR", e.Message };
                         }
-                        writer.WriteLine(string.Join("\t", reply.Select(Escape)));
+                        writer.WriteLine(string.Join("\t", reply.Select(BMXNetBroker.Escape)));
                         if (fields[0] == "BYE")
                             break;
                     }
@@ -240,25 +242,6 @@ namespace RpmsServer
                 default:
                     return new[] { "ERR", $"Unknown request {fields[0]}" };
             }
-        }
-
-        internal static string Escape(string s) =>
-            s.Replace("\\", "\\\\").Replace("\t", "\\t").Replace("\n", "\\n").Replace("\r", "\\r");
-
-        internal static string Unescape(string s)
-        {
-            var sb = new StringBuilder(s.Length);
-            for (int i = 0; i < s.Length; i++)
-            {
-                if (s[i] == '\\' && i + 1 < s.Length)
-                {
-                    var c = s[++i];
-                    sb.Append(c == 't' ? '\t' : c == 'n' ? '\n' : c == 'r' ? '\r' : c);
-                }
-                else
-                    sb.Append(s[i]);
-            }
-            return sb.ToString();
         }
     }
 }
