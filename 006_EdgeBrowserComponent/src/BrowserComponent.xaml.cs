@@ -95,7 +95,7 @@ namespace EdgeBrowserComponent
             // Reads the view model from DataContext rather than from _vm, and navigates to the new
             // value converted to text.
             var vm = (BrowserComponentViewModel)((FrameworkElement)sender).DataContext;
-            vm.NavigateTo(e.NewValue?.ToString());
+            vm.NavigateTo(e.NewValue.ToString());
         }
         
         private static void _engineChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)

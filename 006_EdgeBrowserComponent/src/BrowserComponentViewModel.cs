@@ -169,7 +169,7 @@ namespace EdgeBrowserComponent
         /// <summary>
         /// Command to go to the current address in the address bar
         /// </summary>
-        public ICommand GoToAddressCommand => GetCommand(nameof(GoToAddressCommand), () => NavigateTo(Address));
+        public ICommand GoToAddressCommand => GetCommand(nameof(GoToAddressCommand), () => ActiveEngine.NavigateTo(_formatAddress(Address)));
 
         /// <summary>
         /// Address to have the "Home" button navigate to
