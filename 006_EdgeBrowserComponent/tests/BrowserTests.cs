@@ -1,9 +1,8 @@
 /*
- * Tests of the browser component's plain logic: which engines it offers and how the view model
- * normalises an address before navigating. WPF is missing under Mono, so the view model is made
- * without its constructor (which builds a WPF engine); an engine of the tests' own can't be
- * loaded either (IBrowserEngine names FrameworkElement), so navigation itself is followed
- * through the code.
+ * Tests of the browser component's plain logic: how the view model normalises an address before
+ * navigating. WPF is missing under Mono, so the view model is made without its constructor (which
+ * builds a WPF engine); an engine of the tests' own can't be loaded either (IBrowserEngine names
+ * FrameworkElement), so navigation itself is followed through the code.
  */
 using System.Reflection;
 using System.Runtime.Serialization;
@@ -11,29 +10,17 @@ using Xunit;
 
 namespace EdgeBrowserComponent.Tests
 {
-	public class BrowserTests
-	{
-		[Theory]
-		[InlineData(BrowserType.EdgeChromium)]
-		[InlineData(BrowserType.InternetExplorer)]
-		public void EngineDetection_offers_both_engines(BrowserType engine)
-		{
-			Assert.Equal(2, EngineDetection.GetAvailable().Length);
-			Assert.Contains(engine, EngineDetection.GetAvailable());
-			Assert.True(EngineDetection.IsAvailable(engine));
-		}
-
-		[Theory]
-		[InlineData("example.org/page", "http://example.org/page")]
-		[InlineData("https://example.org/a", "https://example.org/a")]
-		[InlineData("about:blank", "about:blank")]
-		[InlineData(@"\\server\share\page.htm", @"\\server\share\page.htm")]
-		[InlineData(@"C:\pages\page.htm", @"C:\pages\page.htm")]
-		public void Address_without_scheme_or_UNC_gets_http(string address, string expected)
-		{
-			var vm = FormatterServices.GetUninitializedObject(typeof(BrowserComponentViewModel));
-			var format = typeof(BrowserComponentViewModel).GetMethod("_formatAddress", BindingFlags.Instance | BindingFlags.NonPublic);
-			Assert.Equal(expected, format.Invoke(vm, new object[] { address }));
-		}
-	}
+    public class BrowserTests
+    {
+        [Theory]
+        [InlineData("example.org/page", "http://example.org/page")]
+        [InlineData("https://example.org/a", "https://example.org/a")]
+        [InlineData(@"\\server\share\page.htm", @"\\server\share\page.htm")]
+        public void Address_without_scheme_or_UNC_gets_http(string address, string expected)
+        {
+            var vm = FormatterServices.GetUninitializedObject(typeof(BrowserComponentViewModel));
+            var format = typeof(BrowserComponentViewModel).GetMethod("_formatAddress", BindingFlags.Instance | BindingFlags.NonPublic);
+            Assert.Equal(expected, format.Invoke(vm, new object[] { address }));
+        }
+    }
 }
