@@ -1,8 +1,8 @@
 /*
  * Stand-in for the Prism composite library's Unity bootstrapper
  * (Microsoft.Practices.Composite.UnityExtensions), which is not served: only the base the Patient
- * Goals bootstrapper uses, handing on to Unity 3.0. Run builds a Unity container that resolves
- * itself, lets the subclass configure it and then has the subclass create the shell.
+ * Goals bootstrapper uses, handing on to Unity 3.0. Run builds a Unity container and has the
+ * subclass create the shell.
  */
 using System.Windows;
 using Microsoft.Practices.Unity;
@@ -16,13 +16,7 @@ namespace Microsoft.Practices.Composite.UnityExtensions
 		public void Run()
 		{
 			Container = new UnityContainer();
-			Container.RegisterInstance<IUnityContainer>(Container);
-			ConfigureContainer();
 			CreateShell();
-		}
-
-		protected virtual void ConfigureContainer()
-		{
 		}
 
 		protected abstract DependencyObject CreateShell();
