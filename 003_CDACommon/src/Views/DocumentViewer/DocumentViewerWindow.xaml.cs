@@ -31,7 +31,7 @@ namespace CDACommon.Views.DocumentViewer
     {
         /// <summary>
         /// Raises PropertyChanged on every set, even when the value does not change. Only the
-        /// single-section constructor sets it.
+        /// single-section constructor sets it, which hides the preferences menu.
         /// </summary>
         private bool _singleSectionMode;
         public bool SingleSectionMode { 
@@ -39,6 +39,7 @@ namespace CDACommon.Views.DocumentViewer
             set
             {
                 _singleSectionMode = value;
+                mnuToolbar.Visibility = value ? Visibility.Collapsed : Visibility.Visible;
                 NotifyPropertyChanged();
             }
         }
