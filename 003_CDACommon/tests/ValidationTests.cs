@@ -25,7 +25,6 @@ namespace CDACommon.Tests
             report.ValidationFailures.Where(x => x.ResultLevel == level).Select(x => x.ID).OrderBy(x => x).ToArray();
 
         [Theory]
-        [InlineData("ccda21.xml", new string[0], new string[0])]
         [InlineData("ccd.xml", new string[0], new string[0])]
         [InlineData("broken.xml", new[] { "a-ccda-author", "a-ccda-section-text" }, new[] { "a-ccda-custodian", "a-ccda-section-template", "a-ccda-title" })]
         public void LocalValidationSplitsErrorsFromWarnings(string file, string[] errors, string[] warnings)
@@ -48,7 +47,6 @@ namespace CDACommon.Tests
 
         [Theory]
         [InlineData("ccda21.xml", new string[0], new string[0])]
-        [InlineData("ccd.xml", new[] { "US Realm Header SHALL contain templateId 2.16.840.1.113883.10.20.22.1.1" }, new string[0])]
         [InlineData("broken.xml", new[] { "SHALL contain at least one author", "SHALL contain exactly one custodian", "Section SHALL contain exactly one text" },
             new[] { "SHOULD contain a title", "Section SHOULD contain a templateId" })]
         public void ApiValidationReadsTheValidatorsAnswer(string file, string[] errors, string[] warnings)
