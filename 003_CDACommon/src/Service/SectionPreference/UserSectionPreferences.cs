@@ -5,15 +5,6 @@ using System.Collections.Generic;
 
 namespace CDACommon.Service.SectionPreference {
     public class UserSectionPreferences {
-        private List<SectionPreference> _sections = new List<SectionPreference>();
-
-        public List<SectionPreference> Sections {
-            get {
-                return _sections;
-            }
-            set {
-                _sections = value ?? new List<SectionPreference>();
-            }
-        }
+        public List<SectionPreference> Sections { get; set; } = new List<SectionPreference>();
     }
 }
