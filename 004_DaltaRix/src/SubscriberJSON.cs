@@ -1,8 +1,9 @@
 /*
- * The 2100C (subscriber name) loop of an X12 271 as plain JSON classes: the COM class copies the
- * parsed loop into a Rootobject by a JSON round-trip (matching property names carry over), adds
- * the payer's name, and turns it into a Subscriber element for the differences stylesheet. The
- * requested subscriber of the 270 (X12_270_RequestJSON) takes the same shape.
+ * The 2100C (subscriber name) loop of an X12 271 as plain JSON classes, with only the values the
+ * differences stylesheet compares: the COM class copies the parsed loop into a Rootobject by a JSON
+ * round-trip (matching property names carry over), adds the payer's name, and turns it into a
+ * Subscriber element for that stylesheet. The requested subscriber of the 270
+ * (X12_270_RequestJSON) takes the same shape.
  */
 namespace DaltaRix
 {
@@ -11,28 +12,17 @@ namespace DaltaRix
         public class Rootobject
         {
             public NM1 NM1 { get; set; }
-            public REF[] REF { get; set; }
             public N3 N3 { get; set; }
             public N4 N4 { get; set; }
             public DMG DMG { get; set; }
-            public INS INS { get; set; }
             public string PayerName { get; set; }
         }
 
         public class NM1
         {
-            public string NM101 { get; set; }
-            public int NM102 { get; set; }
             public string NM103 { get; set; }
             public string NM104 { get; set; }
-            public string NM108 { get; set; }
             public string NM109 { get; set; }
-        }
-
-        public class REF
-        {
-            public string REF01 { get; set; }
-            public string REF02 { get; set; }
         }
 
         public class N3
@@ -50,15 +40,8 @@ namespace DaltaRix
 
         public class DMG
         {
-            public string DMG01 { get; set; }
             public string DMG02 { get; set; }
             public string DMG03 { get; set; }
-        }
-
-        public class INS
-        {
-            public string INS01 { get; set; }
-            public int INS04 { get; set; }
         }
     }
 }
