@@ -20,8 +20,8 @@ namespace DaltaRix.Views
             DaltaRix.Message message = new XMLSerializer().Deserialize<DaltaRix.Message>(xmlData);
             foreach (MedicationDispensed med in message.Body.RxHistoryResponse.MedicationDispensed ?? new MedicationDispensed[0])
             {
-                this.lstMedications.Items.Add(string.Format("{0} - Qty {1}, {2} days, last filled {3:MM/dd/yyyy}, {4}",
-                    med.DrugDescription, med.Quantity?.Value, med.DaysSupply, med.LastFillDate?.Date, med.Pharmacy?.BusinessName));
+                this.lstMedications.Items.Add(string.Format("{0} - Qty {1}, {2} days, last filled {3:MM/dd/yyyy}{4}",
+                    med.DrugDescription, med.Quantity?.Value, med.DaysSupply, med.LastFillDate?.Date, med.Pharmacy == null ? "" : ", " + med.Pharmacy.BusinessName));
             }
 
             ShowDialog();
