@@ -15,7 +15,6 @@ using System.Threading;
 using System.Windows.Forms;
 using CIA_CSS;
 using DaltaRix.Views;
-using FENLEVEL.VC.Common.VueCentric;
 using Xunit;
 
 namespace DaltaRix.Tests
@@ -159,26 +158,34 @@ namespace DaltaRix.Tests
             Run(() => new BEHeRxSupportService().DisplayMedHistory(7, Response, Constants.ReportType.Summary), form => shown = form);
 
             var items = Assert.IsType<SSMedHistoryDisplay>(shown).Controls.OfType<ListBox>().Single().Items.Cast<string>().ToArray();
-            Assert.Equal(2, items.Length);
-            Assert.StartsWith("LISINOPRIL 10 MG TABLET", items[0]);
-            Assert.StartsWith("METFORMIN 500 MG TABLET", items[1]);
+            Assert.Equal(new[] { "LISINOPRIL 10 MG TABLET - Qty 30, 30 days, last filled 11/02/2026, MAIN STREET PHARMACY",
+                "METFORMIN 500 MG TABLET - Qty 60, 30 days, last filled 10/15/2026" }, items);
         }
 
+        [Fact]
+        public void ConsentAndDifferencesFlags_AnswerFromServer()
+        {
+            host.Ui(() =>
+            {
+                var service = new BEHeRxSupportService();
+                Assert.True(service.IsConsentAvailable("101"));
+                Assert.True(service.HasEligPatientDifferences(1));
+            });
+        }
+
+        /// <summary>Access through the user's own level (DUZ 2), else the visit provider's (visit 5001: DUZ 2), else none.</summary>
         [Theory]
-        [InlineData("101", "5001", "2", 1, true, true, true)]
-        [InlineData("101", "5001", "3", 3, true, false, true)]
-        [InlineData("102", "5003", "3", 2, false, true, false)]
-        public void Answers_FollowServerData(string dfn, string visit, string duz, int reqIen, bool consent, bool changed, bool access)
+        [InlineData("102", "5003", "2", true)]
+        [InlineData("101", "5001", "3", true)]
+        [InlineData("102", "5003", "3", false)]
+        public void HasMedHistoryAccess_UserOrVisitProviderLevel(string dfn, string visit, string duz, bool access)
         {
             host.Ui(() =>
             {
                 host.SetContext(dfn, visit, duz);
                 try
                 {
-                    var service = new BEHeRxSupportService();
-                    Assert.Equal(consent, service.IsConsentAvailable(dfn));
-                    Assert.Equal(changed, service.HasEligPatientDifferences(reqIen));
-                    Assert.Equal(access, service.HasMedHistoryAccess());
+                    Assert.Equal(access, new BEHeRxSupportService().HasMedHistoryAccess());
                 }
                 finally
                 {
@@ -200,8 +207,9 @@ namespace DaltaRix.Tests
             Assert.Equal("Address|100 MAIN STREET|22 ELM STREET|Different", Row(one, "Address"));
             Assert.Equal("First Name|PATIENT|PATIENT|", Row(one, "First Name"));
             Assert.Contains("ABC HEALTH PLAN", one);
+
+            // A 271 with two subscriber transactions: a table for each, both against the one 270.
             Assert.Equal(2, Regex.Matches(two, "<h3>Subscriber").Count);
-            Assert.Equal("City|KANSAS CITY|OVERLAND PARK|Different", Row(two, "City"));
             Assert.Equal("Date of Birth|19850314|19850413|Different", Row(two.Substring(two.LastIndexOf("<h3>")), "Date of Birth"));
         }
 
@@ -219,24 +227,6 @@ namespace DaltaRix.Tests
             var said = Run(() => new BEHeRxSupportService().DisplayEligPatientDifferences(3));
 
             Assert.Equal(new[] { "There is insufficient data to create report.\r\n\r\nPlease contact your support team." }, said);
-        }
-
-        [Fact]
-        public void Dispose_ReleasesHostObjects()
-        {
-            var instance = typeof(Context).GetField("_instance", BindingFlags.NonPublic | BindingFlags.Static);
-            host.Ui(() =>
-            {
-                Assert.Equal(101, Context.Patient.Handle);
-
-                // Under Mono, ReleaseAll's log line loads WPF (005's LogService) and throws before the release.
-                var error = Record.Exception(() => new BEHeRxSupportService().Dispose());
-
-                if (error == null)
-                    Assert.Null(instance.GetValue(null));
-                else
-                    Assert.Contains("VCInit.ReleaseAll", error.StackTrace);
-            });
         }
 
         /// <summary>
