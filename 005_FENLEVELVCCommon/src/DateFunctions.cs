@@ -36,9 +36,9 @@ namespace FENLEVEL.VC.Common
         /// Used by DefaultDateFormat for values that carry a time; FMTDATEONLY is used for values
         /// at exactly midnight.
         /// </summary>
-        public const string FMTDATETIME = "dd-MMM-yyyy hh:mm";
+        public const string FMTDATETIME = "dd-MMM-yyyy HH:mm";
         public const string FMTDATEONLY = "dd-MMM-yyyy";
-        public const string FMTTIMEONLY = "hh:mm";
+        public const string FMTTIMEONLY = "HH:mm";
 
         /// <summary>
         /// Convert a fileman date to a visual basic date.
@@ -60,11 +60,11 @@ namespace FENLEVEL.VC.Common
                 // Characters 0-2 hold the year offset from 1700, 3-4 the month and 5-6 the day;
                 // the '.' sits at index 7, so time digits start at index 8.
                 dt = new DateTime(Convert.ToInt32(s.Substring(0, 3)) + 1700, Convert.ToInt32(s.Substring(3, 2)), Convert.ToInt32(s.Substring(5, 2)));
-                // The fraction loses its trailing zeros, so a lone hour digit or minute digit is
-                // padded here: "3030126.1" becomes "3030126.10" for 10:00, and "3030126.103"
-                // becomes "3030126.1030" for 10:30.
-                if (s.Length == 9 || s.Length == 11)
-                    s = s + 0; //add minutes or seconds if needed
+                // The fraction loses its trailing zeros, so a lone hour, minute or second digit is
+                // padded here: "3030126.1" becomes "3030126.10" for 10:00, "3030126.103" becomes
+                // "3030126.1030" for 10:30 and "3030126.10305" becomes "3030126.103050" for 10:30:50.
+                if (s.Length > 8 && s.Length % 2 == 1)
+                    s = s + "0"; //add minutes or seconds if needed
                 
                 if (s.Length >= 10)
                     dt = dt.AddHours(Convert.ToDouble(s.Substring(8, 2)));
@@ -250,8 +250,8 @@ namespace FENLEVEL.VC.Common
                 // gives NullDateTime.
                 string d = fmDate.ToString();
                 dt = new DateTime(Convert.ToInt32(d.Substring(0, 3)) + 1700, Convert.ToInt32(d.Substring(3, 2)), Convert.ToInt32(d.Substring(5, 2)));
-                if (d.Length == 9 || d.Length == 11)
-                    d = d + 0; // trailing zeros were dropped: "3240115.103" is 10:30
+                if (d.Length > 8 && d.Length % 2 == 1)
+                    d = d + "0"; // trailing zeros were dropped: "3240115.103" is 10:30
                 if (d.Length >= 10)
                     dt = dt.AddHours(Convert.ToDouble(d.Substring(8, 2)));
                 if (d.Length >= 12)
@@ -436,6 +436,7 @@ namespace FENLEVEL.VC.Common
             if (date.Length == 7 || (date.Length > 7 && date[7] == '.'))
             {
                 dtValue = FMStringToDate(date);
+                if (IsNullDate(dtValue)) return "";
             }
             else
             {
