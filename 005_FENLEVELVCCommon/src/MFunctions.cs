@@ -298,7 +298,7 @@ namespace FENLEVEL.VC.Common
             // gives 3-1=2 delimiters, so the result is "A^^X". Replacing piece 2 of "A^B^C" gives
             // "A^X^C".
             int count = first - Math.Max(PieceCount(s1, delimiter), 1);
-            if (s2.Length > 0)
+            if (PieceCount(source, delimiter) > last)
                 s2 = delimiter + s2; // Insert before
             source = s1 + RepeatStr(delimiter, count) + value + s2;
         }
@@ -310,7 +310,7 @@ namespace FENLEVEL.VC.Common
         public static string Xlate(string source, string from, string to = "")
         {
             if (string.IsNullOrEmpty(source)) return "";
-            if (string.IsNullOrEmpty(from)) return source;
+            if (string.IsNullOrEmpty(from)) return "";
             if (to == null) to = "";
 
             StringBuilder SourceSb = new StringBuilder(source);

@@ -136,7 +136,7 @@ namespace FENLEVEL.VC.Common
                 // 'caption', and the first matching argument wins.
                 if (key.StartsWith(name))
                 {
-                    s = MFunctions.Xlate(sParam.Substring(Math.Min(eqpos + 1, sParam.Length)), "\"", "");
+                    s = MFunctions.Xlate(sParam.Substring(eqpos + 1), "\"", "");
                     break;
                 }
             }
