@@ -255,9 +255,7 @@ namespace FENLEVEL.VC.Common
             }
             // The saved position is the base for the next call's cascade.
             this.SaveState.LastPos = fm.Bounds.Location;
-            // ShowDialog does not return until fm closes, so the form is already closed when it is
-            // returned.
-            fm.ShowDialog();
+            fm.Show();
             //  DoEvents ensures that the new window gets focus without pushing itself
             //  onto the stack and disappears behind the other windows
             Application.DoEvents();

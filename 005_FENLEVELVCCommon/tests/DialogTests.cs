@@ -37,7 +37,7 @@ namespace FENLEVEL.VC.Common.Tests
                 var dialog = new frmModelessDialog();
                 var forms = Host.Answer(() =>
                 {
-                    dialog.ShowModelessDialog("Lab results", "New results are ready", null, false);
+                    Assert.True(dialog.ShowModelessDialog("Lab results", "New results are ready", null, false).Visible);   // still open: modeless
                     dialog.ShowModelessDialog("Orders", "Two orders need signing", null, true);
                     Assert.Null(dialog.ShowModelessDialog("", "no title", null, false));
                 }, f => DialogResult.OK);

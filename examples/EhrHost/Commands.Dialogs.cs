@@ -28,12 +28,13 @@ namespace EhrHost
 			Console.WriteLine("blank caption: error shown, form closed: " + blank.IsDisposed);
 		}
 
-		[HostCommand("modeless", "frmModelessDialog: two cascading message windows; an empty title shows none")]
+		[HostCommand("modeless", "frmModelessDialog: two cascading message windows left open (the host exits when they are closed); an empty title shows none")]
 		private static void Modeless(string[] args)
 		{
 			var dialog = new frmModelessDialog();
-			dialog.ShowModelessDialog("Lab results", "New results for " + Context.Patient.Name, Program.Window, false);
-			dialog.ShowModelessDialog("Orders", "Two orders need signing", Program.Window, true);
+			var lab = dialog.ShowModelessDialog("Lab results", "New results for " + Context.Patient.Name, Program.Window, false);
+			var orders = dialog.ShowModelessDialog("Orders", "Two orders need signing", Program.Window, true);
+			Console.WriteLine($"open: '{lab.Text}' at {lab.Location}, '{orders.Text}' at {orders.Location}");
 			Console.WriteLine("empty title gives: " + (dialog.ShowModelessDialog("", "no title", Program.Window, false)?.ToString() ?? "null"));
 		}
 
