@@ -1,6 +1,7 @@
 /*
- * Code-behind for the debug options window; it loads its markup and then writes a debug log line
- * on creation.
+ * Code-behind for the debug options window; it loads its markup, joins a new DebugOptionsViewModel
+ * (owned by this window, so its Close, Add Logger and Licenses commands use it) and then writes a
+ * debug log line on creation.
  */
 using System.Diagnostics;
 using System.Windows;
@@ -18,6 +19,7 @@ namespace FENLEVEL.VC.Common.Debugging.Views
 		public DebugOptionsWindow()
 		{
 			InitializeComponent();
+			DataContext = new DebugOptionsViewModel { Owner = this };
 			LogService.Debug("Creating DebugOptionsWindow");
 		}
 	}
