@@ -1163,6 +1163,9 @@ namespace FENLEVEL.VC.Common.VueCentric
 			// The easy way to do this is to use the ReleaseComObject() method from System.Runtime.InteropServices.Marshal:
 
 			// Since we are a UI-bound component, we should not communicate with the UI thread from the finalizer thead.
+			// A session that is not a COM object (a managed host's) has no wrapper to release.
+			if (!Marshal.IsComObject(this._session))
+				return;
 			System.Console.WriteLine("VcCommon ThreadBoundSession is releasing the ICSS_Session instance");
 			try
 			{
