@@ -15,6 +15,7 @@ using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
 using CIA_CSS;
+using IndianHealthService.BMXNet;
 using vcPrint;
 
 namespace EhrHost
@@ -49,9 +50,11 @@ namespace EhrHost
 				.Select(m => new { Method = m, Command = m.GetCustomAttribute<HostCommandAttribute>() })
 				.Where(c => c.Command != null)
 				.ToDictionary(c => c.Command.Word, StringComparer.OrdinalIgnoreCase);
-			var options = args.Where(a => a.StartsWith("/")).Select(a => a.Substring(1).Split(new[] { ':' }, 2))
-				.ToDictionary(o => o[0], o => o.Length > 1 ? o[1] : "", StringComparer.OrdinalIgnoreCase);
-			var words = args.Where(a => !a.StartsWith("/")).ToArray();
+			// Only the host's own switches; any other argument (e.g. /caption:text) goes to the command.
+			Func<string, bool> isSwitch = a => new[] { "/site:", "/patient:", "/visit:", "/user:" }.Any(s => a.StartsWith(s, StringComparison.OrdinalIgnoreCase));
+			var options = args.Where(isSwitch).Select(a => a.Substring(1).Split(new[] { ':' }, 2))
+				.ToDictionary(o => o[0], o => o[1], StringComparer.OrdinalIgnoreCase);
+			var words = args.Where(a => !isSwitch(a)).ToArray();
 			if (words.Length == 0 || !commands.TryGetValue(words[0], out var command))
 			{
 				Console.WriteLine("Usage: EhrHost [/site:N] [/patient:DFN] [/visit:ID] [/user:DUZ] <command> [args]");
@@ -67,13 +70,22 @@ namespace EhrHost
 			try { System.Runtime.CompilerServices.RuntimeHelpers.RunClassConstructor(typeof(FENLEVEL.VC.Common.Service.Message.MessageService).TypeHandle); }
 			catch (Exception) { }
 
-			// The host's part: its session, its context and its services.
+			// The host's part: its session, its context and its services. A refused sign-on or an
+			// unknown site, user, patient or visit is the server's error.
 			Session = (CSS_SessionClass)new CSS_ServerClass().Session;
-			Session.SetSite(_option(options, "site", "8001"));
-			if (options.ContainsKey("user"))
-				Session.SetUser(options["user"]);
-			Session.SetPatient(_option(options, "patient", "101"));
-			Session.SetEncounter(_option(options, "visit", "5001"));
+			try
+			{
+				Session.SetSite(_option(options, "site", "8001"));
+				if (options.ContainsKey("user"))
+					Session.SetUser(options["user"]);
+				Session.SetPatient(_option(options, "patient", "101"));
+				Session.SetEncounter(_option(options, "visit", "5001"));
+			}
+			catch (BMXNetException ex)
+			{
+				Console.WriteLine("Error: " + ex.Message);
+				return 1;
+			}
 			Session.RegisterObject(new vcPrintXClass());
 
 			Application.EnableVisualStyles();
