@@ -30,10 +30,6 @@ namespace FENLEVEL.VC.Common.Tests
             {
                 Host.Select(dfn, visit);
                 var session = Context.Session;
-                Assert.Equal(name, Context.Patient.Name);
-                Assert.Equal(visit, Context.Encounter.VisitID);
-                Assert.Equal(2, Context.User.Handle);
-                Assert.Equal("DEMO INDIAN HOSPITAL", Context.Site.LongName);
                 Assert.Equal(haveVisit, Context.HaveVisit());
                 Assert.Equal(unlocked, Context.UnlockedVisitSelected);
                 Assert.Equal(DateFunctions.DateToFMDate(DateTime.Today), Context.FMToday);

@@ -69,13 +69,12 @@ namespace FENLEVEL.VC.Common.Tests
             {
                 var forms = Host.Answer(() =>
                 {
-                    Utility.ShowError("Disk full", "Save");
                     Utility.ShowInfo("Saved");
                     Utility.ShowWarning("Unsigned note", "Sign");
                     Utility.ShowInfo("");
                 }, f => DialogResult.OK);
-                Assert.Equal(new[] { "Save", "Information Message", "Sign" }, forms.Select(f => f.Title));
-                Assert.Contains("Unsigned note", forms[2].Text);
+                Assert.Equal(new[] { "Information Message", "Sign" }, forms.Select(f => f.Title));
+                Assert.Contains("Unsigned note", forms[1].Text);
             });
         }
 

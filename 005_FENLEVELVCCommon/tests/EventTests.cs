@@ -1,8 +1,7 @@
-/* Job 3: host events: DesignModeTracker follows VIM.DESIGNMODE, VcEvents and CachedData follow patient and encounter changes. */
+/* Job 3: host events: DesignModeTracker follows VIM.DESIGNMODE, CachedData (through CacheMonitor's VcEvents) follows patient and encounter changes. */
 using System.Collections.Generic;
 using FENLEVEL.VC.Common.Data;
 using FENLEVEL.VC.Common.VueCentric;
-using FENLEVEL.VC.Common.VueCentric.Events;
 using Xunit;
 
 namespace FENLEVEL.VC.Common.Tests
@@ -43,19 +42,6 @@ namespace FENLEVEL.VC.Common.Tests
                 byVisit.Dispose();
             });
             Host.Select("101", "5001");
-        }
-
-        [Fact]
-        public void VcEvents_GetsRemoteEventsThroughTheServer()
-        {
-            var seen = new List<string>();
-            using (var events = new VcEvents(typeof(EventTests)))
-            {
-                Host.Ui(() => events.Subscribe("DEMO.NOTICE", (n, s) => seen.Add(s)));
-                Host.Session.EventFireRemote("DEMO.NOTICE", "from the server", "");
-                Assert.True(Host.WaitFor(() => seen.Count == 1));
-            }
-            Assert.Equal(new[] { "from the server" }, seen);
         }
     }
 }

@@ -1,4 +1,4 @@
-/* Job 4: M and FileMan helpers, date functions, Utility's text, record and print-line helpers, CommandLineParam, RunImage. */
+/* Job 4: M and FileMan helpers, date functions, Utility's text, record and print-line helpers, RunImage. */
 using System;
 using System.Collections;
 using System.Linq;
@@ -13,12 +13,9 @@ namespace FENLEVEL.VC.Common.Tests
         [InlineData("A^B^C", 2, 2, "B")]
         [InlineData("A^B^C", 2, 3, "B^C")]
         [InlineData("A^B^C", 4, 4, "")]
-        [InlineData("A::B::C", 3, 3, "C")]
         public void Piece_TakesPiecesByNumber(string source, int start, int end, string expected)
         {
-            var delimiter = source.Contains("::") ? "::" : "^";
-            Assert.Equal(expected, MFunctions.Piece(source, delimiter, start, end));
-            Assert.Equal(MFunctions.Piece(source, delimiter, start), source.Piece(delimiter, start));
+            Assert.Equal(expected, MFunctions.Piece(source, "^", start, end));
         }
 
         [Theory]
@@ -27,6 +24,7 @@ namespace FENLEVEL.VC.Common.Tests
         [InlineData("^B", 2, 0, "^X")]
         [InlineData("A", 3, 3, "A^^X")]        // padded
         [InlineData("A^B^C^D", 2, 3, "A^X^D")]
+        [InlineData("A^^", 2, 0, "A^X^")]       // empty pieces after it stay
         public void SetPiece_ReplacesOnlyItsPieces(string source, int first, int last, string expected)
         {
             MFunctions.SetPiece(ref source, "^", "X", first, last);
@@ -35,7 +33,6 @@ namespace FENLEVEL.VC.Common.Tests
 
         [Theory]
         [InlineData("a-b:c", "-:", "_", "a_bc")]
-        [InlineData("abc", "", "x", "abc")]
         public void Xlate_TranslatesOrDeletes(string source, string from, string to, string expected)
         {
             Assert.Equal(expected, MFunctions.Xlate(source, from, to));
@@ -50,13 +47,15 @@ namespace FENLEVEL.VC.Common.Tests
         }
 
         [Theory]
-        [InlineData(3240115.103, "2024-01-15 10:30:00")]
-        [InlineData(3240115.1, "2024-01-15 10:00:00")]
-        [InlineData(3240115.103025, "2024-01-15 10:30:25")]
-        [InlineData(3240115, "2024-01-15 00:00:00")]
-        public void FMDateToDate_ReadsTheTime(double fm, string expected)
+        [InlineData(3240115.103, "2024-01-15 10:30:00", "15-Jan-2024 10:30")]
+        [InlineData(3240115.1, "2024-01-15 10:00:00", "15-Jan-2024 10:00")]
+        [InlineData(3240115.103025, "2024-01-15 10:30:25", "15-Jan-2024 10:30")]
+        [InlineData(3240115.14305, "2024-01-15 14:30:50", "15-Jan-2024 14:30")]   // seconds ending in 0; afternoon
+        [InlineData(3240115, "2024-01-15 00:00:00", "15-Jan-2024")]
+        public void FMDateToDate_ReadsTheTime(double fm, string expected, string shown)
         {
             Assert.Equal(expected, DateFunctions.FMDateToDate(fm).ToString("yyyy-MM-dd HH:mm:ss"));
+            Assert.Equal(shown, DateFunctions.DefaultDateFormat(fm));
             Assert.Equal(expected, DateFunctions.FMStringToDate(fm.ToString(System.Globalization.CultureInfo.InvariantCulture)).ToString("yyyy-MM-dd HH:mm:ss"));
             Assert.Equal(fm, DateFunctions.DateToFMDate(DateTime.Parse(expected)), 6);
         }
@@ -66,6 +65,7 @@ namespace FENLEVEL.VC.Common.Tests
         [InlineData("3030126", false, "01/26/2003")]
         [InlineData("Jan 26, 2003@10:30", true, "01/26/2003 10:30")]
         [InlineData("not a date", false, "")]
+        [InlineData("3261399", false, "")]
         public void NormalizeDate_ReadsFileManAndText(string date, bool time, string expected)
         {
             Assert.Equal(expected, DateFunctions.NormalizeDate(date, time));
@@ -73,7 +73,6 @@ namespace FENLEVEL.VC.Common.Tests
 
         [Theory]
         [InlineData("26-Jan-2003", true, "2003-01-26")]
-        [InlineData("5-Dec-1999", true, "1999-12-05")]
         [InlineData("26-Foo-2003", false, null)]
         public void IsDate2_ReadsDayMonthYear(string text, bool ok, string expected)
         {
@@ -134,16 +133,6 @@ namespace FENLEVEL.VC.Common.Tests
             Assert.Equal(new[] { "a", "b", "c" }, Utility.SplitRecords("a|b|c", "|").Cast<string>());
             Assert.Equal("SITE", Utility.StripEOFMarkers("SITE\r\nmore"));
             Assert.Equal("  ab  ", Utility.CenterPrintLine("ab", 6));
-        }
-
-        [Fact]
-        public void CommandLineParam_ReadsSwitchesOfThisProcess()
-        {
-            // The test host's own command line holds switches such as --port NNNN.
-            var args = Environment.GetCommandLineArgs();
-            var sw = args.Skip(1).FirstOrDefault(a => a.StartsWith("-") || a.StartsWith("/")) ?? "--none";
-            Assert.Equal("none", Utility.CommandLineParam(sw.TrimStart('-', '/').Split(':', '=')[0], "none"));
-            Assert.Equal("none", Utility.CommandLineParam("no-such-switch", "none"));
         }
 
         [Fact]

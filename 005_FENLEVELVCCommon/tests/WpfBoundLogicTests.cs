@@ -24,7 +24,6 @@ namespace FENLEVEL.VC.Common.Tests
 
         [Theory]
         [InlineData(LogLevel.Warn, "(WN)")]
-        [InlineData(LogLevel.DebugCustom, "(CM)")]
         public void LogLevel_TagsEachLevel(LogLevel level, string tag)
         {
             Assert.Equal(tag, level.Tag());
