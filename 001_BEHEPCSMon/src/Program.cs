@@ -1,7 +1,3 @@
-/*
- * The start: run from a console (interactive), the jobs run until Enter or Ctrl+C is pressed;
- * started by the service control manager, the program runs as a Windows service.
- */
 namespace BEHEPCSMon
 {
     using System;
@@ -9,6 +5,10 @@ namespace BEHEPCSMon
     using System.Threading;
     using Common;
 
+    /// <summary>
+    /// The start: run from a console (interactive), the jobs run until Enter or Ctrl+C is pressed;
+    /// started by the service control manager, the program runs as a Windows service.
+    /// </summary>
     public class Program
     {
         public static void Main(string[] args)

@@ -1,11 +1,11 @@
-/*
- * The retry part of TimeCheckJob: runs an action and, while it throws, runs it again up to the
- * given number of attempts. The last attempt's exception goes on to the caller.
- */
 namespace BEHEPCSMon.TimeCheck
 {
     using System;
 
+    /// <summary>
+    /// The retry part of TimeCheckJob: runs an action and, while it throws, runs it again up to the
+    /// given number of attempts. The last attempt's exception goes on to the caller.
+    /// </summary>
     public partial class TimeCheckJob
     {
         private void DoWithRetry(Action action, int attempts)
