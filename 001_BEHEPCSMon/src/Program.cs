@@ -13,7 +13,8 @@ namespace BEHEPCSMon
     {
         public static void Main(string[] args)
         {
-            // Mono reports every process as not interactive; there mono-service runs MonitorService itself.
+            // Mono reports every process as not interactive, so mono-service runs this console path
+            // too, with stdin closed: ReadLine then gives null, which doesn't stop the jobs; kill does.
             if (!Environment.UserInteractive && Type.GetType("Mono.Runtime") == null)
             {
                 ServiceBase.Run(new MonitorService());
@@ -24,7 +25,7 @@ namespace BEHEPCSMon
             Console.WriteLine("Press Enter or Ctrl+C to stop.");
             var stop = new ManualResetEvent(false);
             Console.CancelKeyPress += (s, e) => { e.Cancel = true; stop.Set(); };
-            new Thread(() => { Console.ReadLine(); stop.Set(); }) { IsBackground = true }.Start();
+            new Thread(() => { if (Console.ReadLine() != null) stop.Set(); }) { IsBackground = true }.Start();
             stop.WaitOne();
         }
     }

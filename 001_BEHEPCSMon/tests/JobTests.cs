@@ -48,7 +48,7 @@ public class JobTests : IDisposable
         var config = new LoggingConfiguration();
         config.AddRuleForAllLevels(Log);
         NLog.LogManager.Configuration = config;
-        File.Delete(AppDomain.CurrentDomain.BaseDirectory + "config.json");
+        File.Delete(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "config.json"));
         var ended = new CountdownEvent(2);
         JobManager.JobEnd += e => ended.Signal();
         new Startup(false).Run();
@@ -171,7 +171,7 @@ public class JobTests : IDisposable
     {
         var tenant = TenantOf(9100);
         new AppSettingsService().Save(new AppSettings { Tenants = { tenant } });
-        Assert.DoesNotContain("EPCS1234", File.ReadAllText(AppDomain.CurrentDomain.BaseDirectory + "config.json"));
+        Assert.DoesNotContain("EPCS1234", File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "config.json")));
         Assert.Equal(tenant, new AppSettingsService().Load().Tenants.Single());
     }
 

@@ -17,7 +17,7 @@ namespace BEHEPCSMon.Config
         public AppSettings Load()
         {
             var currentDirectory = System.AppDomain.CurrentDomain.BaseDirectory;
-            var filePath = $@"{currentDirectory}config.json";
+            var filePath = Path.Combine(currentDirectory, "config.json");
 
             if (!File.Exists(filePath))
             {
@@ -49,7 +49,7 @@ namespace BEHEPCSMon.Config
         public void Save(AppSettings settings)
         {
             var currentDirectory = System.AppDomain.CurrentDomain.BaseDirectory;
-            using (StreamWriter file = File.CreateText($@"{currentDirectory}config.json"))
+            using (StreamWriter file = File.CreateText(Path.Combine(currentDirectory, "config.json")))
             {
                 JsonSerializer serializer = new JsonSerializer();
                 serializer.Serialize(file, settings);
