@@ -1,106 +1,42 @@
 /*
  * DaltaRix's jobs as the EHR host runs them: the host session stand-in, set to a site, user,
- * patient and visit, talks to the RPMS stand-in server (in-process, free port, a copy of the
- * sample data). The windows open under xvfb; a timer answers each one and closes it, taking the
- * message boxes' text and the HTML that DetailHTML hands to its browser.
+ * patient and visit, talks to the RPMS stand-in server. The host is 005's test host (tests/Host.cs,
+ * linked); every test runs on its UI thread, since 005's Context binds the session to it. The
+ * windows open under xvfb; a timer answers each one and closes it, taking the message boxes' text
+ * and the HTML that DetailHTML hands to its browser.
  */
 using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
-using System.Runtime.ExceptionServices;
 using System.Text.RegularExpressions;
-using System.Threading;
 using System.Windows.Forms;
-using CIA_CSS;
 using DaltaRix.Views;
+using FENLEVEL.VC.Common.Tests;
 using Xunit;
 
 namespace DaltaRix.Tests
 {
-    /// <summary>
-    /// The host: the RPMS stand-in server, and a UI thread (as the EHR host has one) on which the
-    /// session is set up and every test runs, since 005's Context binds the session to it.
-    /// </summary>
-    public class HostFixture : IDisposable
-    {
-        private readonly string dataFile = Path.GetTempFileName();
-        private Control ui;
-
-        public HostFixture()
-        {
-            File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "sample-data.txt"), dataFile, true);
-            Server = new RpmsServer.Server(dataFile) { Log = TextWriter.Null };
-            Server.Start(0);
-            Environment.SetEnvironmentVariable("RPMS_SERVER", "127.0.0.1:" + Server.Port);
-            Environment.SetEnvironmentVariable("RPMS_SIGNON", "CIAV;EHR1234;EHR1234!");
-            using (var ready = new ManualResetEventSlim())
-            {
-                var thread = new Thread(() =>
-                {
-                    ui = new Control();
-                    ui.CreateControl();
-                    ready.Set();
-                    Application.Run();
-                }) { IsBackground = true };
-                thread.SetApartmentState(ApartmentState.STA);
-                thread.Start();
-                ready.Wait();
-            }
-            Ui(() => SetContext("101", "5001", "2"));
-        }
-
-        public RpmsServer.Server Server { get; }
-
-        public CSS_SessionClass Session => (CSS_SessionClass)new CSS_ServerClass().Session;
-
-        public void SetContext(string dfn, string visit, string duz)
-        {
-            Session.SetSite("8001");
-            Session.SetUser(duz);
-            Session.SetPatient(dfn);
-            Session.SetEncounter(visit);
-        }
-
-        /// <summary>Runs the action on the host's UI thread; what it throws is thrown here.</summary>
-        public void Ui(Action action)
-        {
-            Exception error = null;
-            ui.Invoke(new Action(() =>
-            {
-                try { action(); }
-                catch (Exception e) { error = e; }
-            }));
-            if (error != null)
-                ExceptionDispatchInfo.Capture(error).Throw();
-        }
-
-        public void Dispose()
-        {
-            Ui(() =>
-            {
-                Session.Disconnect();
-                Application.ExitThread();
-            });
-            Server.Stop();
-            File.Delete(dataFile);
-        }
-    }
-
-    public class BEHeRxSupportServiceTests : IClassFixture<HostFixture>
+    public class BEHeRxSupportServiceTests
     {
         private const string Sent = "A request for Medication History has been sent.";
-        private readonly HostFixture host;
 
-        public BEHeRxSupportServiceTests(HostFixture host)
+        public BEHeRxSupportServiceTests()
         {
-            this.host = host;
+            Host.Ui(() => SetContext("101", "5001", "2"));
+        }
+
+        /// <summary>The host's selection, with the signed-on user that 005's test host leaves as it is.</summary>
+        private static void SetContext(string dfn, string visit, string duz)
+        {
+            Host.Session.SetUser(duz);
+            Host.Select(dfn, visit);
         }
 
         private static string Response => File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "medhistory-response.xml"));
 
-        private List<string[]> Requests => host.Server.Data.Rows("apsp-mhreq").ToList();
+        private List<string[]> Requests => Host.Server.Data.Rows("apsp-mhreq").ToList();
 
         [Fact]
         public void RequestMedHistory_OkSendsRequestBuiltFromContext()
@@ -165,7 +101,7 @@ namespace DaltaRix.Tests
         [Fact]
         public void ConsentAndDifferencesFlags_AnswerFromServer()
         {
-            host.Ui(() =>
+            Host.Ui(() =>
             {
                 var service = new BEHeRxSupportService();
                 Assert.True(service.IsConsentAvailable("101"));
@@ -180,17 +116,10 @@ namespace DaltaRix.Tests
         [InlineData("102", "5003", "3", false)]
         public void HasMedHistoryAccess_UserOrVisitProviderLevel(string dfn, string visit, string duz, bool access)
         {
-            host.Ui(() =>
+            Host.Ui(() =>
             {
-                host.SetContext(dfn, visit, duz);
-                try
-                {
-                    Assert.Equal(access, new BEHeRxSupportService().HasMedHistoryAccess());
-                }
-                finally
-                {
-                    host.SetContext("101", "5001", "2");
-                }
+                SetContext(dfn, visit, duz);
+                Assert.Equal(access, new BEHeRxSupportService().HasMedHistoryAccess());
             });
         }
 
@@ -237,7 +166,7 @@ namespace DaltaRix.Tests
         {
             var said = new List<string>();
             var seen = new HashSet<Form>();
-            host.Ui(() =>
+            Host.Ui(() =>
             {
                 using (var timer = new System.Windows.Forms.Timer { Interval = 100 })
                 {

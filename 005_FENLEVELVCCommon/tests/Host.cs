@@ -1,4 +1,4 @@
-/* Test host: the RPMS stand-in in-process on a free port, the session pointed at it, the host's context and services set, and a driver for the dialogs the code opens. */
+/* Test host (linked into 003's and 004's tests too): the RPMS stand-in in-process on a free port, the session pointed at it, the host's context and services set, and a driver for the dialogs the code opens. */
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -40,8 +40,9 @@ namespace FENLEVEL.VC.Common.Tests
             _ui = ui;
             // Under Mono the WPF-bound MessageService can't load. Touching it once makes Mono mark
             // it failed, so methods that name it only on an error path (RpcClient's background
-            // loop, DesignModeTracker's handler) still compile; that error path itself throws.
-            try { System.Runtime.CompilerServices.RuntimeHelpers.RunClassConstructor(typeof(Service.Message.MessageService).TypeHandle); }
+            // loop, DesignModeTracker's handler) still compile; that error path itself throws. It is
+            // touched in a method of its own: once a test has marked it failed, naming it fails that method.
+            try { TouchMessageService(); }
             catch (Exception) { }
 
             var data = Path.GetTempFileName();
@@ -55,6 +56,10 @@ namespace FENLEVEL.VC.Common.Tests
             Select("101", "5001");
             Session.RegisterObject(new vcPrint.vcPrintXClass());
         }
+
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        private static void TouchMessageService() =>
+            System.Runtime.CompilerServices.RuntimeHelpers.RunClassConstructor(typeof(Service.Message.MessageService).TypeHandle);
 
         /// <summary>Runs the action on the host's UI thread and waits; its exception is rethrown here.</summary>
         public static void Ui(Action action)
