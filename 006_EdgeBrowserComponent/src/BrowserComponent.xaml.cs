@@ -93,9 +93,10 @@ namespace EdgeBrowserComponent
         private static void _addressChanged(DependencyObject sender, DependencyPropertyChangedEventArgs e)
         {
             // Reads the view model from DataContext rather than from _vm, and navigates to the new
-            // value converted to text.
-            var vm = (BrowserComponentViewModel)((FrameworkElement)sender).DataContext;
-            vm.NavigateTo(e.NewValue.ToString());
+            // value converted to text; without a view model the change is dropped, and a null value
+            // reaches NavigateTo as null, which ignores it.
+            var vm = ((FrameworkElement)sender).DataContext as BrowserComponentViewModel;
+            vm?.NavigateTo(e.NewValue?.ToString());
         }
         
         private static void _engineChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
