@@ -216,10 +216,11 @@ namespace EdgeBrowserComponent
                 
             try
             {
-                // With no engine it tries to create one instead and returns; ReloadEngine then
-                // replays only an earlier _website, not this address.
+                // With no engine it stores this address and tries to create one instead; ReloadEngine
+                // then replays it through NavigateTo once an engine exists.
                 if (ActiveEngine == null)
                 {
+                    _website = _formatAddress(address);
                     ReloadEngine();
                     return;
                 }
