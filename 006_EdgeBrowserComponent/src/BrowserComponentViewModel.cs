@@ -169,7 +169,7 @@ namespace EdgeBrowserComponent
         /// <summary>
         /// Command to go to the current address in the address bar
         /// </summary>
-        public ICommand GoToAddressCommand => GetCommand(nameof(GoToAddressCommand), () => ActiveEngine.NavigateTo(_formatAddress(Address)));
+        public ICommand GoToAddressCommand => GetCommand(nameof(GoToAddressCommand), () => ActiveEngine.NavigateTo(_formatAddress(Address)), () => ActiveEngine != null && !string.IsNullOrWhiteSpace(Address), nameof(ActiveEngine), nameof(Address));
 
         /// <summary>
         /// Address to have the "Home" button navigate to
@@ -192,7 +192,7 @@ namespace EdgeBrowserComponent
         /// <summary>
         /// Command to print the page
         /// </summary>
-        public ICommand PrintCommand => GetCommand(nameof(PrintCommand), () => ActiveEngine.Print());
+        public ICommand PrintCommand => GetCommand(nameof(PrintCommand), () => ActiveEngine.Print(), () => ActiveEngine != null, nameof(ActiveEngine));
         
         /// <summary>
         /// Command to refresh the page
