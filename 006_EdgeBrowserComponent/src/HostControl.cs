@@ -104,7 +104,7 @@ namespace EdgeBrowserComponent
                     _buttonSize = value;
 
                 // Passes the checked value, not the raw input, to the component.
-                _hosted.ButtonSize = _buttonSize;
+                _hosted?.ButtonSize = _buttonSize;
             }
         }
         
@@ -116,7 +116,7 @@ namespace EdgeBrowserComponent
             {
                 _logValue(value);
                 _hideButtonText = value;
-                _hosted.HideButtonText = value;
+                _hosted?.HideButtonText = value;
             }
         }
 
@@ -128,7 +128,7 @@ namespace EdgeBrowserComponent
             {
                 _logValue(value);
                 _hideToolbar = value;
-                _hosted.HideToolbar = value;
+                _hosted?.HideToolbar = value;
             }
         }
         
@@ -141,7 +141,7 @@ namespace EdgeBrowserComponent
                 _ieMode = value;
                 // True selects Internet Explorer and false selects Edge; the component's engine
                 // callback then switches the view model and navigates again.
-                _hosted.Engine = _ieMode ? BrowserType.InternetExplorer : BrowserType.EdgeChromium;
+                _hosted?.Engine = _ieMode ? BrowserType.InternetExplorer : BrowserType.EdgeChromium;
             }
         }
 
@@ -155,7 +155,7 @@ namespace EdgeBrowserComponent
                 _website = value;
                 // Setting the component's Address makes its view model navigate; setting the same
                 // value again does not, because the dependency property calls back only on change.
-                _hosted.Address = value;
+                _hosted?.Address = value;
             }
         }
         
@@ -192,7 +192,7 @@ namespace EdgeBrowserComponent
                     // recreates the engine.
                     _reloadOnActivation = false;
                     LogService.Debug("Reloading browser in response to WM_CHILDACTIVATE message following design mode exit.");
-                    _hosted.ReloadBrowserControl();
+                    _hosted?.ReloadBrowserControl();
                     break;
             }
         }
