@@ -23,6 +23,7 @@ namespace CDACommon.Tests
                 Assert.Equal("100", XParRepository.GetString("BEHCDA VIEWER ZOOM", "SYS"));
                 Assert.Equal(new[] { "1^Allergies", "2^Problems" }, XParRepository.GetList("BEHCDA SECTION ORDER"));
                 Assert.Equal(new[] { "First line", "Second line" }, XParRepository.GetWordProcessing("BEHCDA VIEWER NOTE"));
+                Assert.Empty(XParRepository.GetWordProcessing("BEHCDA VIEWER NOTE", "USR"));
 
                 Assert.Equal("1", XParRepository.SetPar("BEHCDA VIEWER ZOOM", "150"));
                 Assert.Equal("150", XParRepository.GetPar("BEHCDA VIEWER ZOOM", XParEntity.User));

@@ -81,7 +81,7 @@ namespace CDACommon.VueCentric {
     }
 
     public static IList<string> GetWordProcessing(string paramName, string parLevel = "ALL", string location = "") {
-      return RpcClient.CallList(RPC_GETWP, paramName, location, 1);
+      return RpcClient.CallList(RPC_GETWP, paramName, parLevel, 1);
     }
 
   }
