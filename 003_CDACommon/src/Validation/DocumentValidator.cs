@@ -61,7 +61,13 @@ namespace CDACommon.Validation
                 return;
             }
 
-            _queue.Enqueue(new QueueItem(doc, context, validated));
+            // Enqueuing and checking the worker under the lock the loop takes to decide it is done
+            // means an item is never left behind by a worker that has just found the queue empty.
+            lock (_queueLock)
+            {
+                _queue.Enqueue(new QueueItem(doc, context, validated));
+                EnsureSetup();
+            }
         }
 
         public static void CancelQueuedValidations()
@@ -98,8 +104,16 @@ namespace CDACommon.Validation
 
                 // See if there are any requests, and if not stop
                 QueueItem req;
-                if (!_queue.TryDequeue(out req))
-                    break;
+                lock (_queueLock)
+                {
+                    // Clearing the thread while the lock is held lets the next QueueValidation
+                    // start a new worker even though this one has not yet ended.
+                    if (!_queue.TryDequeue(out req))
+                    {
+                        _validationThread = null;
+                        break;
+                    }
+                }
 
                 try {
                     // Use schematron to validate the document
@@ -135,6 +149,10 @@ namespace CDACommon.Validation
         /// thread.
         /// </summary>
         private static ConcurrentQueue<QueueItem> _queue = new ConcurrentQueue<QueueItem>();
+        /// <summary>
+        /// Held while an item is queued and while the loop decides the queue is empty.
+        /// </summary>
+        private static readonly object _queueLock = new object();
         /// <summary>
         /// Milliseconds.
         /// </summary>
@@ -199,7 +217,7 @@ namespace CDACommon.Validation
         /// <summary>
         /// Check if this Schematron result contains an issue with a specific ID
         /// </summary>
-        public bool IsErrorID(string id) => _errorIDs.Contains(id);
+        public bool IsErrorID(string id) => _errorIDs?.Contains(id) == true;
     }
 
 }
