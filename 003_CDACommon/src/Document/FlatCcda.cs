@@ -164,17 +164,17 @@ namespace CDACommon.Document {
         }
 
         /// <summary>
-        /// Requires non-null prefs. Every section starts visible at index Sections.Count, meaning
-        /// last. Saved entries then override matching IDs, and the list is sorted and renumbered.
-        /// Example: sections A, B, C with prefs C:0, A:1 gives B index 3, so the sort gives C, A,
-        /// B, renumbered 0, 1, 2.
+        /// Requires non-null prefs. Every section starts visible at index int.MaxValue, meaning
+        /// last, even behind saved indexes above the section count. Saved entries then override
+        /// matching IDs, and the list is sorted and renumbered. Example: sections A, B, C with
+        /// prefs C:0, A:4 gives B index int.MaxValue, so the sort gives C, A, B, renumbered 0, 1, 2.
         /// </summary>
         public void ApplyDisplayPreferences(UserSectionPreferences prefs) {
             try {
                 _pausePropertyChangeReactions = true;
 
                 foreach (SectionDefinition sec in this.Sections) { //Make everything visible by default...
-                    sec.OrderIndex = this.Sections.Count;
+                    sec.OrderIndex = int.MaxValue;
                     sec.IsVisible = true;
                 }
 
@@ -205,7 +205,7 @@ namespace CDACommon.Document {
 
                 List<SectionDefinition> sections = this.Sections.ToList<SectionDefinition>();
                 // Ties in OrderIndex are broken by title, so sections with no saved preference,
-                // which all share Count, end up last in title order.
+                // which all share int.MaxValue, end up last in title order.
                 sections.Sort(_sectionSorter);
 
                 // Renumbers to 0..n-1 so indexes stay contiguous after gaps or ties.
