@@ -32,7 +32,7 @@ namespace CDACommon.Validation.Validators
             // uploaded as the multipart part "ccdaFile", with a file name built from doc.Source.
             request.AddParameter("validationObjective", "C-CDA_IG_Plus_Vocab", ParameterType.QueryString);
             request.AddParameter("referenceFileName", "Readme.txt", ParameterType.QueryString);
-            request.AddFileBytes("ccdaFile", data, "CCDA_GARRALIN_" + doc.Source + ".xml", "application/x-gzip");
+            request.AddFileBytes("ccdaFile", data, "CCDA_GARRALIN_" + doc.Source + ".xml", "text/xml");
 
             var response = client.Execute(request);
 

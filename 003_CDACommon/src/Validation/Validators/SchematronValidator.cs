@@ -22,7 +22,7 @@ namespace CDACommon.Validation.Validators
     public class SchematronValidator
     {
         /// <summary>
-        /// Shared by all instances, so extraction happens at most once per process. No lock guards
+        /// Shared by all instances, so extraction succeeds at most once per process. No lock guards
         /// this flag.
         /// </summary>
         private static bool _initialized = false;
@@ -130,6 +130,7 @@ namespace CDACommon.Validation.Validators
         {
             if (_initialized)
                 return;
+            bool extracted = false;
             try
             {
                 _baseSchematronPath = CDACommon.EmbeddedData.ResourceTargetLocator.GetResourceTargetDir();
@@ -148,12 +149,13 @@ namespace CDACommon.Validation.Validators
                 {
                     ExtractWithOverwrite(zip, _baseSchematronPath);
                 }
+                extracted = true;
             }
             finally
             {
-                // The flag is set in finally, so it becomes true even when extraction throws, and
-                // later calls do not attempt extraction again.
-                _initialized = true;
+                // The flag becomes true only when extraction has finished, so after a failure (a
+                // brief file lock or an IO error) the next call tries again.
+                _initialized = extracted;
             }
         }
 
