@@ -10,6 +10,7 @@
 using CDACommon.Util;
 using System;
 using System.Diagnostics.CodeAnalysis;
+using System.Globalization;
 using System.Text.RegularExpressions;
 using System.Windows;
 using System.Windows.Controls;
@@ -65,7 +66,7 @@ namespace CDACommon.Views
 
             // Assigning Text raises TextChanged again while value_TextChanged is still running, so
             // the handler re-runs on the reset text before the outer call continues.
-            tb.Text = Minimum.ToString();
+            tb.Text = Minimum.ToString(CultureInfo.InvariantCulture);
             tb.SelectAll();
         }
 
@@ -73,9 +74,10 @@ namespace CDACommon.Views
         {
             var tb = (TextBox)sender;
             // Builds the text the box would hold after this input, e.g. "1." plus "5" at the end
-            // gives "1.5"; setting Handled drops the keystroke when that candidate fails the
-            // regex, so a second "." or a letter is refused.
-            string content = tb.Text.Insert(tb.CaretIndex, e.Text);
+            // gives "1.5", and "-" typed over the selected "12" gives "-"; setting Handled drops
+            // the keystroke when that candidate fails the regex, so a second "." or a letter is
+            // refused.
+            string content = tb.Text.Remove(tb.SelectionStart, tb.SelectionLength).Insert(tb.SelectionStart, e.Text);
             e.Handled = !_numMatch.IsMatch(content);
         }
 
@@ -98,8 +100,8 @@ namespace CDACommon.Views
                 }
                 else
                 {
-                    // The box can stay empty here: OnValueChanged only rewrites text that parses,
-                    // so Value holds Minimum while the text remains "".
+                    // The box can stay empty here: OnValueChanged leaves empty text as it is for
+                    // Minimum, so Value holds Minimum while the text remains "".
                     Value = Minimum;
                 }
             }
@@ -162,8 +164,10 @@ namespace CDACommon.Views
             {
                 // Text is rewritten only when it parses to a different number, so typing "1.50"
                 // gives Value 1.5 without reformatting the box; text that does not parse, such as
-                // "" or "-", is left as it is.
-                if (double.TryParse(tb.Text, out var curValue) && value != curValue)
+                // "-", is left as it is. Empty text gets the number from a step or a binding: with
+                // AllowNull any number, otherwise any but the Minimum an emptied box stands for.
+                if (tb.Text.Length == 0 ? numBox.AllowNull || value != numBox.Minimum
+                    : double.TryParse(tb.Text, NumberStyles.Float, CultureInfo.InvariantCulture, out var curValue) && value != curValue)
                 {
                     int prevIndex = tb.CaretIndex;
                     var prevAtEnd = prevIndex == tb.Text.Length;
@@ -259,7 +263,7 @@ namespace CDACommon.Views
         private static void RawTextChanged(DependencyObject sender, DependencyPropertyChangedEventArgs e)
         {
             var numBox = (FloatNumberBox)sender;
-            var newText = e.NewValue?.ToString() ?? numBox.Minimum.ToString();
+            var newText = e.NewValue?.ToString() ?? numBox.Minimum.ToString(CultureInfo.InvariantCulture);
             if (!newText.Equals(numBox.TextBoxValue.Text))
             {
                 numBox.TextBoxValue.Text = newText;
@@ -326,7 +330,7 @@ namespace CDACommon.Views
                 sanitizedText = sanitizedText.Substring(0, sanitizedText.Length - 1);
             }
             // When parsing fails, as for "" or "-", Value keeps its previous value.
-            if (double.TryParse(sanitizedText, out double value))
+            if (double.TryParse(sanitizedText, NumberStyles.Float, CultureInfo.InvariantCulture, out double value))
             {
                 Value = value;
             }
@@ -394,19 +398,19 @@ namespace CDACommon.Views
 
         /// <summary>
         /// MaxPrecision below 1 falls back to two places; otherwise MaxPrecision 3 gives "0.###",
-        /// so 2.5 shows "2.5", 1.23456 shows "1.235" and 4 shows "4", using the current culture's
-        /// formatting.
+        /// so 2.5 shows "2.5", 1.23456 shows "1.235" and 4 shows "4", always with the "." that the
+        /// filter accepts, whatever the current culture.
         /// </summary>
         private string FormatAsText(double val)
         {
             var numBox = this;
             if (numBox.MaxPrecision < 1)
             {
-                return val.ToString("0.##");
+                return val.ToString("0.##", CultureInfo.InvariantCulture);
             }
             else
             {
-                return val.ToString("0." + new string('#', numBox.MaxPrecision));
+                return val.ToString("0." + new string('#', numBox.MaxPrecision), CultureInfo.InvariantCulture);
             }
         }
     }
