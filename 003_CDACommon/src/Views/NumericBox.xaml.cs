@@ -27,9 +27,10 @@ namespace CDACommon.Views
         private readonly TimerReturnOnDispatcher _textInputhDelayTimer;
         private readonly double _textInputDelayMs;
         /// <summary>
-        /// Last integer parsed from the text, held until the commit timer copies it into Value.
+        /// Last integer parsed from the text, held until the commit timer copies it into Value;
+        /// null once an AllowNull box has been emptied.
         /// </summary>
-        private int _textValue;
+        private int? _textValue;
 
         public NumericBox()
         {
@@ -67,17 +68,18 @@ namespace CDACommon.Views
         private void value_PreviewTextInput(object sender, TextCompositionEventArgs e)
         {
             var tb = (TextBox)sender;
-            string content = tb.Text.Insert(tb.CaretIndex, e.Text);
-            // The candidate must already be a full integer, so "-" typed into an empty box and
-            // "12" followed by "a" are both refused.
-            e.Handled = !_numMatch.IsMatch(content);
+            string content = tb.Text.Remove(tb.SelectionStart, tb.SelectionLength).Insert(tb.SelectionStart, e.Text);
+            // The candidate must already be a full integer that fits in an int, so "-" typed into
+            // an empty box, "12" followed by "a" and an eleventh digit are all refused.
+            e.Handled = !_numMatch.IsMatch(content) || !int.TryParse(content, out _);
         }
 
 
         private void value_TextChanged(object sender, TextChangedEventArgs e)
         {
             var tb = (TextBox)sender;
-            if (!_numMatch.IsMatch(tb.Text))
+            // Pasted text too long for an int is reset like any other text that is not an integer.
+            if (!_numMatch.IsMatch(tb.Text) || !int.TryParse(tb.Text, out _))
             {
                 ResetText(tb);
             }
@@ -86,8 +88,10 @@ namespace CDACommon.Views
             {
                 if (AllowNull)
                 {
-                    // An empty box clears Value at once instead of waiting for the timer.
+                    // An empty box clears Value at once instead of waiting for the timer, and the
+                    // timer then commits the same null rather than the last number typed.
                     Value = null;
+                    _textValue = null;
                 }
                 else
                 {
@@ -96,8 +100,8 @@ namespace CDACommon.Views
             }
             else
             {
-                // By this point the text has passed the regex or been reset to Minimum, so it
-                // holds digits with an optional leading minus.
+                // By this point the text has passed the regex and fits in an int, or has been
+                // reset to Minimum, so it holds digits with an optional leading minus.
                 _textValue = System.Convert.ToInt32(tb.Text);
             }
             // Each change restarts the delay, so only the last pause in typing commits.
