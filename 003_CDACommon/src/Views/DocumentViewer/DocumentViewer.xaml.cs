@@ -92,10 +92,11 @@ namespace CDACommon.Views.DocumentViewer
         private void Webctl_Navigated(object sender, NavigationEventArgs e)
         {
             var doc = Webctl.Document;
-            // A null Document gives a null string, so a missing document and a blank one both lead
-            // to the loading page. NavigateToString raises Navigated again, this time for the
-            // loading page itself.
-            var newDocString = doc?.ToString();
+            // The document's body HTML, read through its scripting interface; a null Document or
+            // body gives a null string, so a missing document and a blank one both lead to the
+            // loading page. NavigateToString raises Navigated again, this time for the loading
+            // page itself.
+            string newDocString = ((dynamic)doc)?.body?.innerHTML;
             if (string.IsNullOrWhiteSpace(newDocString))
             {
                 Webctl.NavigateToString(LoadingMessage);
