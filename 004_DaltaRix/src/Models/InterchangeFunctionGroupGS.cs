@@ -1,6 +1,6 @@
 /*
  * Holds GS01 to GS08 as plain properties mapped to child elements with the same names. The string
- * properties take the text as given, while GS04, GS05 and GS06 are parsed as unsigned numbers.
+ * properties take the text as given, while GS04 is parsed as an unsigned number.
  */
 using System.Xml.Serialization;
 
@@ -22,13 +22,12 @@ namespace DaltaRix.Models {
     /// </summary>
     private uint gS04Field;
     
-    private ushort gS05Field;
+    private string gS05Field;
     
     /// <summary>
-    /// Only 0 to 255 fit in a byte, so text such as 256, or an empty element, makes Deserialize
-    /// throw. When unset it is still written, as 0.
+    /// Kept as text, so a control number such as 256 or 000256 loads and is written back as given.
     /// </summary>
-    private byte gS06Field;
+    private string gS06Field;
     
     private string gS07Field;
     
@@ -70,7 +69,7 @@ namespace DaltaRix.Models {
       }
     }
     
-    public ushort GS05 {
+    public string GS05 {
       get {
         return this.gS05Field;
       }
@@ -79,7 +78,7 @@ namespace DaltaRix.Models {
       }
     }
     
-    public byte GS06 {
+    public string GS06 {
       get {
         return this.gS06Field;
       }

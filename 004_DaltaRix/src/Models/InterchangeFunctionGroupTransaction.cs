@@ -19,7 +19,7 @@ namespace DaltaRix.Models {
     
     private InterchangeFunctionGroupTransactionSE seField;
     
-    private byte controlNumberField;
+    private string controlNumberField;
     
     public InterchangeFunctionGroupTransactionST ST {
       get {
@@ -58,11 +58,11 @@ namespace DaltaRix.Models {
     }
     
     /// <summary>
-    /// Written as a ControlNumber attribute on the Transaction element. As a byte it holds only 0
-    /// to 255, so a control number of 256 or more fails to load, and an unset one is written as 0.
+    /// Written as a ControlNumber attribute on the Transaction element. It keeps the text as given,
+    /// leading zeros included, and an unset one is left out.
     /// </summary>
     [System.Xml.Serialization.XmlAttributeAttribute()]
-    public byte ControlNumber {
+    public string ControlNumber {
       get {
         return this.controlNumberField;
       }

@@ -1,6 +1,6 @@
 /*
- * Holds ST01, ST02 and ST03. ST01 parses as 0 to 65535 and ST02 as 0 to 255, so text outside those
- * ranges, or text that is not numeric, makes Deserialize throw. ST03 keeps its text as given.
+ * Holds ST01, ST02 and ST03. ST01 parses as 0 to 65535, so text outside that range, or text that
+ * is not numeric, makes Deserialize throw. ST02 and ST03 keep their text as given.
  */
 using System.Xml.Serialization;
 
@@ -12,7 +12,7 @@ namespace DaltaRix.Models {
     
     private ushort sT01Field;
     
-    private byte sT02Field;
+    private string sT02Field;
     
     private string sT03Field;
     
@@ -25,7 +25,7 @@ namespace DaltaRix.Models {
       }
     }
     
-    public byte ST02 {
+    public string ST02 {
       get {
         return this.sT02Field;
       }
