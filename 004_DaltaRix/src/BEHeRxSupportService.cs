@@ -76,7 +76,7 @@ namespace DaltaRix
 
         public bool IsConsentAvailable(string DFN)
         {
-            return RpcClient.CallBool("APSPESMH HASCNSNT", Context.Patient.Handle);
+            return RpcClient.CallBool("APSPESMH HASCNSNT", DFN);
         }
 
         public bool HasEligPatientDifferences(int ReqIEN)

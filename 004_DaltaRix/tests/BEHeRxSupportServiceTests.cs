@@ -105,6 +105,7 @@ namespace DaltaRix.Tests
             {
                 var service = new BEHeRxSupportService();
                 Assert.True(service.IsConsentAvailable("101"));
+                Assert.False(service.IsConsentAvailable("102"));
                 Assert.True(service.HasEligPatientDifferences(1));
             });
         }
