@@ -57,7 +57,7 @@ namespace DaltaRix
         /// <param name="provider">Provider handle</param>
         public static void Execute(string patient, string provider)
         {
-            new RequestDateRange(patient, provider);
+            new RequestDateRange(patient, provider).Dispose();
         }
 
         private void pnlButtons_Paint(object sender, PaintEventArgs e)
@@ -200,9 +200,10 @@ namespace DaltaRix
                     MFunctions.Xlate(FetchFieldValue("9999999.06", ".13", Context.Site.Handle.ToString(), "I"),"-","");
 
             }
-            catch (Exception err)
+            catch (Exception)
             {
-                Utility.ShowError("The following error occurred: \r\n\r\n" + err);
+                // GenerateRequestXML shows the error and sends nothing.
+                throw;
             }
         }
 
