@@ -60,7 +60,7 @@ namespace DaltaRix.Views
             if (type == Constants.GenerateHTMLType.File)
             {
                 _tmpPath = System.IO.Path.GetTempPath();
-                string tempFilename = System.IO.Path.GetRandomFileName();
+                string tempFilename = System.IO.Path.ChangeExtension(System.IO.Path.GetRandomFileName(), ".html");
                 _tmpPath = System.IO.Path.Combine(_tmpPath, tempFilename);
 
                 File.WriteAllText(_tmpPath, htmlOutput.ToString());
@@ -73,7 +73,7 @@ namespace DaltaRix.Views
         public static void Execute(string caption, string xml, string xsl,
             DaltaRix.Constants.GenerateHTMLType type = Constants.GenerateHTMLType.String)
         {
-            new DetailHTML(caption, xml, xsl,type);
+            new DetailHTML(caption, xml, xsl,type).Dispose();
         }
 
         protected override void Dispose(bool disposing)
