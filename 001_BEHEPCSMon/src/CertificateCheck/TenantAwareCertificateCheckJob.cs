@@ -15,6 +15,20 @@ namespace BEHEPCSMon.CertificateCheck
         public TenantAwareCertificateCheckJob(Container container, ILogger logger, string jobName) : base(container, logger, jobName)
         { }
 
+        public override void Execute()
+        {
+            try
+            {
+                base.Execute();
+            }
+            finally
+            {
+                // Cleared when the whole run ends, after every tenant, whether or not it threw;
+                // left alone when a later run has already taken it over.
+                Interlocked.CompareExchange(ref ActiveCheckThread, null, Thread.CurrentThread);
+            }
+        }
+
         protected override void BeforeTenantProcessing()
         {
             _ensureSingleExecution();
@@ -26,10 +40,6 @@ namespace BEHEPCSMon.CertificateCheck
             _registerNewCertificateListener(serviceProxy);
 
             base.OnExecute(serviceProxy);
-
-            // Cleared only on normal completion. If the run throws, the field stays set and the
-            // next run handles it in _ensureSingleExecution.
-            ActiveCheckThread = null;
         }
 
         /// <summary>

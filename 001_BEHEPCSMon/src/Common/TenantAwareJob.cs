@@ -31,7 +31,7 @@ namespace BEHEPCSMon.Common
             Settings = appSettingsService.Load();
         }
 
-        public void Execute()
+        public virtual void Execute()
         {
             // With no tenants the run is logged and skipped.
             if (Settings.Tenants.Count == 0)
