@@ -212,10 +212,12 @@ public class JobTests : IDisposable
         Assert.Equal("R", Status(server, "8F3C"));
     }
 
-    [Fact]
-    public void NtpGetUtc_ReadsTheTimeServersClock()
+    [Theory]
+    [InlineData(Ntp)]
+    [InlineData("::1")]
+    public void NtpGetUtc_ReadsTheTimeServersClock(string address)
     {
-        using (new NtpResponder(Ntp))
-            Assert.InRange(new NTPConnection(Ntp).GetUtc(), DateTime.UtcNow.AddSeconds(-2), DateTime.UtcNow.AddSeconds(2));
+        using (new NtpResponder(address))
+            Assert.InRange(new NTPConnection(address).GetUtc(), DateTime.UtcNow.AddSeconds(-2), DateTime.UtcNow.AddSeconds(2));
     }
 }

@@ -28,14 +28,20 @@ namespace BEHEPCSMon.TimeCheck
 
             var addresses = Dns.GetHostEntry(server).AddressList;
             var ipEndPoint = new IPEndPoint(addresses[0], 123);
-            var socket = new Socket(AddressFamily.InterNetwork, SocketType.Dgram, ProtocolType.Udp);
+            var socket = new Socket(ipEndPoint.AddressFamily, SocketType.Dgram, ProtocolType.Udp);
 
             socket.ReceiveTimeout = 3000;
 
-            socket.Connect(ipEndPoint);
-            socket.Send(ntpData);
-            socket.Receive(ntpData);
-            socket.Close();
+            try
+            {
+                socket.Connect(ipEndPoint);
+                socket.Send(ntpData);
+                socket.Receive(ntpData);
+            }
+            finally
+            {
+                socket.Close();
+            }
 
 
             var response = new NtpResponse(ntpData);
