@@ -190,6 +190,8 @@ public class JobTests : IDisposable
         }
         Assert.Contains(Lines(wrong.Port), l => l.Contains("Not a valid ACCESS CODE/VERIFY CODE pair."));
         Assert.Contains(Lines(down.Port), l => l.Contains("BMXRPC Broker is not running"));
+        Assert.Contains(Lines(down.Port), l => l.StartsWith(Constants.TimeCheck) && l.Contains("BMXRPC Broker is not running"));
+        Assert.DoesNotContain(Lines(down.Port), l => l.EndsWith("trying again."));
         Assert.Equal("R", Status(good, "1A2B"));
         Assert.Equal("EPCS01", Audits(good));
     }

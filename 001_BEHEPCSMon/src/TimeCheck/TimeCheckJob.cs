@@ -76,7 +76,8 @@ namespace BEHEPCSMon.TimeCheck
                         logger.Info("Time synchronization check succeeded.");
                         return;
                     }
-                    catch (Exception ex)
+                    // A broker error is not the time server's: it goes on to the handler below.
+                    catch (Exception ex) when (!(ex is BMXNetException))
                     {
                         logger.Error(ex, "Error checking NIST server");
                     }
