@@ -91,14 +91,14 @@ namespace BEHEPCSMon
 
         private void StartScheduler(int certificateCheckSchedule, int timeCheckSchedule)
         {
-            // Set before Initialize, because Initialize starts the ToRunNow schedules and those
-            // resolve their jobs through this factory.
+            // Set, as the handlers are, before Initialize, because Initialize starts the ToRunNow
+            // schedules and those resolve their jobs through this factory and raise these events.
             JobManager.JobFactory = new JobFactory(container);
-            JobManager.Initialize(new CertificateCheckJobRegistry(certificateCheckSchedule),
-                new TimeCheckJobRegistry(timeCheckSchedule));
             JobManager.JobException += JobManager_JobException;
             JobManager.JobStart += JobManager_JobStart;
             JobManager.JobEnd += JobManager_JobEnd;
+            JobManager.Initialize(new CertificateCheckJobRegistry(certificateCheckSchedule),
+                new TimeCheckJobRegistry(timeCheckSchedule));
         }
 
         private void JobManager_JobEnd(JobEndInfo obj)
