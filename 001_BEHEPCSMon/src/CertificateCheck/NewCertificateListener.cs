@@ -111,6 +111,7 @@ namespace BEHEPCSMon.CertificateCheck
                 {
                     Logger.Error(null, LogHeader + " Unable to subscribe to EPCS.MON.NEWCERT event");
                     // A null session makes the comparison below skip, and the next tick retries.
+                    CurrentSession.Dispose();
                     CurrentSession = null;
                 }
             }
