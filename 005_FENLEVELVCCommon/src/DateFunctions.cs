@@ -50,12 +50,12 @@ namespace FENLEVEL.VC.Common
 
             try
             {   
-                // A time of .24 means the midnight that ends the day; adding 0.76 rolls the value
-                // to the next whole day, so 3030126.24 becomes 3030127, which is 27 Jan 2003 at
-                // 00:00.
+                // A time of .24 means the midnight that ends the day; the date part plus one day
+                // gives the next whole day, so 3030126.24 becomes 3030127 (27 Jan 2003 at 00:00)
+                // and 3030131.24 becomes 3030201.
                 if (s.EndsWith(".24")) // 24 hours (set to 0 hours of the next day) add case
                 {
-                            s = (float.Parse(s) + 0.76f).ToString();
+                            s = DateToFMDateStr(FMStringToDate(s.Substring(0, 7)).AddDays(1));
                 }
                 // Characters 0-2 hold the year offset from 1700, 3-4 the month and 5-6 the day;
                 // the '.' sits at index 7, so time digits start at index 8.

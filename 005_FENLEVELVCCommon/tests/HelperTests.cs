@@ -66,6 +66,7 @@ namespace FENLEVEL.VC.Common.Tests
         [InlineData("Jan 26, 2003@10:30", true, "01/26/2003 10:30")]
         [InlineData("not a date", false, "")]
         [InlineData("3261399", false, "")]
+        [InlineData("3030131.24", true, "02/01/2003 00:00")]   // 24:00 on the last day of a month
         public void NormalizeDate_ReadsFileManAndText(string date, bool time, string expected)
         {
             Assert.Equal(expected, DateFunctions.NormalizeDate(date, time));
