@@ -394,9 +394,11 @@ namespace FENLEVEL.VC.Common
             DateTime result;
             try
             {
-                // Takes whatever DateTime.Parse accepts in the current culture; any failure
-                // returns NullDateTime.
-                result = DateTime.Parse(hL7Date);
+                // Reads the compact HL7 form, digits only (YYYY[MM[DD[HH[MM[SS]]]]]), else whatever
+                // DateTime.Parse accepts in the current culture; any failure returns NullDateTime.
+                if (!DateTime.TryParseExact(hL7Date, new[] { "yyyyMMddHHmmss", "yyyyMMddHHmm", "yyyyMMddHH", "yyyyMMdd", "yyyyMM", "yyyy" },
+                        System.Globalization.CultureInfo.InvariantCulture, System.Globalization.DateTimeStyles.None, out result))
+                    result = DateTime.Parse(hL7Date);
             }
             catch
             {

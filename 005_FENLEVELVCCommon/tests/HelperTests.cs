@@ -73,6 +73,14 @@ namespace FENLEVEL.VC.Common.Tests
         }
 
         [Theory]
+        [InlineData("20030126103025", "2003-01-26 10:30:25")]
+        [InlineData("20030126", "2003-01-26 00:00:00")]
+        public void HL7DateToDate_ReadsCompactTimestamps(string hl7, string expected)
+        {
+            Assert.Equal(expected, DateFunctions.HL7DateToDate(hl7).ToString("yyyy-MM-dd HH:mm:ss"));
+        }
+
+        [Theory]
         [InlineData("26-Jan-2003", true, "2003-01-26")]
         [InlineData("26-Foo-2003", false, null)]
         public void IsDate2_ReadsDayMonthYear(string text, bool ok, string expected)
