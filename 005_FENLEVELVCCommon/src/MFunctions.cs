@@ -264,11 +264,11 @@ namespace FENLEVEL.VC.Common
             if (source.Length == 0) return 0;
 
             // Splitting it into an array of strings
-            char[] ch = delimiter.ToCharArray();
-            // Split treats each character of the delimiter as a separator, and the 10000 limit
-            // caps the count. "A^B^C" gives 3, and "A^" gives 2 because the trailing empty piece
-            // counts.
-            string[] pieces = source.Split(ch, 10000);
+            string[] ch = { delimiter };
+            // Split treats the whole delimiter as the separator, as Piece does, and the 10000
+            // limit caps the count. "A^B^C" gives 3, and "A^" gives 2 because the trailing empty
+            // piece counts.
+            string[] pieces = source.Split(ch, 10000, StringSplitOptions.None);
             return pieces.Length;
         }
 
