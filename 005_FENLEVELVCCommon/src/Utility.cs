@@ -127,8 +127,8 @@ namespace FENLEVEL.VC.Common
                 string sParam = parms[i];
                 if (CharAt(sParam, 2) == '-' | CharAt(sParam, 2) == '/') sParam = sParam.Remove(1, 1);
                 // Colons become equals signs and one '=' is appended, so IndexOf always finds a
-                // separator even for a bare switch; either ':' or '=' can therefore separate name
-                // from value.
+                // separator even for a bare switch, whose value is then empty; either ':' or '='
+                // can therefore separate name from value.
                 string haystack = MFunctions.Xlate(sParam, ":", "=") + '=';
                 eqpos = haystack.IndexOf("=");
                 string key = sParam.Substring(1, eqpos - 1);
@@ -136,7 +136,7 @@ namespace FENLEVEL.VC.Common
                 // 'caption', and the first matching argument wins.
                 if (key.StartsWith(name))
                 {
-                    s = MFunctions.Xlate(sParam.Substring(eqpos + 1), "\"", "");
+                    s = MFunctions.Xlate(sParam.Substring(Math.Min(eqpos + 1, sParam.Length)), "\"", "");
                     break;
                 }
             }
@@ -840,7 +840,7 @@ namespace FENLEVEL.VC.Common
                     // "CRLF" char found somewhere in remaining not-yet-parsed data
                     if (loc >= 0)
                     {
-                        // found CRLF somwhere past beginning of string
+                        // found CRLF somwhere in the string (at its beginning for a blank line)
                         line = text.Substring(0, loc);
                         // Extract text data up to but not including the CRLF
                         text = text.Substring(loc + dleLen); // Strip extracted data 
