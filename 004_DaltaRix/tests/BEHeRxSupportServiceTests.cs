@@ -142,10 +142,10 @@ namespace DaltaRix.Tests
             Assert.Equal(2, Regex.Matches(two, "<h3>Subscriber").Count);
             Assert.Equal("Date of Birth|19850314|19850413|Different", Row(two.Substring(two.LastIndexOf("<h3>")), "Date of Birth"));
 
-            // The same 271 with group and transaction control numbers of 256 and up and a group time in HHMMSS.
+            // The same 271 with group and transaction control numbers of 256 and up and group and header times in HHMMSS.
             var elig = Host.Server.Data.Find("apsp-elig", "1");
             Host.Server.Data.Set("apsp-elig", "4", elig[1], elig[2], elig[3].Replace("*1201*1*X*", "*120130*256*X*")
-                .Replace("*0001*", "*0256*").Replace("SE*17*0001~GE*1*1~", "SE*17*0256~GE*1*256~"));
+                .Replace("*20261201*1201~", "*20261201*120130~").Replace("*0001*", "*0256*").Replace("SE*17*0001~GE*1*1~", "SE*17*0256~GE*1*256~"));
             Assert.Equal(one, Differences(4));
         }
 

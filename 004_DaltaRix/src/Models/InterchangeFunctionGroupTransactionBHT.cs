@@ -1,6 +1,6 @@
 /*
- * Holds BHT01 to BHT05, all numeric, so every one is written even when unset (as 0), and each must
- * parse within its type's range on reading.
+ * Holds BHT01 to BHT04, all numeric, so every one is written even when unset (as 0), and each must
+ * parse within its type's range on reading. BHT05, the time, keeps its text, so HHMMSS loads too.
  */
 using System.Xml.Serialization;
 
@@ -22,7 +22,7 @@ namespace DaltaRix.Models {
     
     private uint bHT04Field;
     
-    private ushort bHT05Field;
+    private string bHT05Field;
     
     public byte BHT01 {
       get {
@@ -60,7 +60,7 @@ namespace DaltaRix.Models {
       }
     }
     
-    public ushort BHT05 {
+    public string BHT05 {
       get {
         return this.bHT05Field;
       }
