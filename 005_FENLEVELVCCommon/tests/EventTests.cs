@@ -32,12 +32,18 @@ namespace FENLEVEL.VC.Common.Tests
             {
                 var byPatient = new CachedData<string>(() => Context.Patient.Name + ++fetches, staleOnPatientChange: true);
                 var byVisit = new CachedData<string>(() => Context.Encounter.VisitID, staleOnEncounterChange: true);
+                var keyed = 0;
+                var byKey = new CachedData<string, string>(p => "all" + ++keyed, staleOnPatientChange: true);
+                Assert.Equal("all1", byKey.Get());
+                Assert.Equal("all1", byKey.Get());
                 Assert.Equal("DEMO,PATIENT ONE1", byPatient.Get());
                 Assert.Equal("5001", byVisit.Get());
                 Assert.Equal("DEMO,PATIENT ONE1", byPatient.Get());
                 Host.Select("102", "5003");
                 Assert.Equal("DEMO,PATIENT TWO2", byPatient.Get());
                 Assert.Equal("5003", byVisit.Get());
+                Assert.Equal("all2", byKey.Get());
+                byKey.Dispose();
                 byPatient.Dispose();
                 byVisit.Dispose();
             });

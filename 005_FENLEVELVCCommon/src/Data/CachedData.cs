@@ -86,7 +86,13 @@ namespace FENLEVEL.VC.Common.Data
 		{
 			T data;
 			// This form never checks CacheInvalid or a time limit; a stored result, even null or
-			// default, is returned until Invalidate clears the dictionary.
+			// default, is returned until Invalidate clears the dictionary. A null parameter, which
+			// the dictionary can't hold as a key, has its result kept beside it.
+			if (parameter == null)
+			{
+				if (!_haveNullValue) { _nullValue = _getter(parameter); _haveNullValue = true; }
+				return _nullValue;
+			}
 			if (_historicalValues.TryGetValue(parameter, out data)) return data;
 			var returnValue = _getter(parameter);
 			_historicalValues.Add(parameter, returnValue);
@@ -99,6 +105,8 @@ namespace FENLEVEL.VC.Common.Data
 		
 		protected Func<Param, T> _getter;
 		protected Dictionary<Param, T> _historicalValues = new Dictionary<Param, T>();
-		protected override void _onInvalidated() { _historicalValues.Clear(); }
+		protected T _nullValue;
+		protected bool _haveNullValue;
+		protected override void _onInvalidated() { _historicalValues.Clear(); _nullValue = default(T); _haveNullValue = false; }
 	}
 }
