@@ -20,6 +20,12 @@ namespace FENLEVEL.VC.Common.Tests
             public void RPCCallbackError(int handle, int code, string text) { }
         }
 
+        /// <summary>A session whose wrapper has been separated from the host's object.</summary>
+        private class SeparatedSession : CSS_SessionClass
+        {
+            public override int CallRPCInt(string RPCName, object Params) => throw new System.Runtime.InteropServices.InvalidComObjectException();
+        }
+
         [Theory]
         [InlineData("101", "5001", "DEMO,PATIENT ONE", true, true)]
         [InlineData("101", "5002", "DEMO,PATIENT ONE", true, false)]   // locked visit
@@ -65,6 +71,18 @@ namespace FENLEVEL.VC.Common.Tests
                 Assert.Equal(new object[] { "1^red", "2^green" }, list.ToArray());
                 Assert.Equal("Hello, Alice", VCInit.CallRPCStr("CIAVMRPC GETPAR", "CIAV DEMO GREETING"));
             });
+        }
+
+        [Fact]
+        public void ThreadBoundSession_RecoversOffTheUiThread()
+        {
+            var session = Host.Ui(() => new ThreadBoundSession());
+            var field = typeof(ThreadBoundSession).GetField("_session", BindingFlags.NonPublic | BindingFlags.Instance);
+            var args = new object[] { "APSP NCPDP USER SERVICE LEVEL", "USR.`2", "MedHistory" };
+            field.SetValue(session, new SeparatedSession());
+            Assert.Equal(1, session.CallRPCInt("CIAVMRPC GETPAR", args));
+            field.SetValue(session, new SeparatedSession());
+            Assert.True(session.CallRPCBool("CIAVMRPC GETPAR", args));
         }
 
         [Fact]

@@ -331,7 +331,7 @@ namespace FENLEVEL.VC.Common.VueCentric
 			}
 
 			// Else, we are on a foreign thread, have FENLEVEL.VC.Common.Threading.UiSyncContext invoke synchronously on the UI thread.
-			return UiSyncContext.OnUI(() => this._session.CallRPCInt(RPCName, Params));
+			return UiSyncContext.OnUI(() => this.CallRPCInt(RPCName, Params));
 		}
 
 		public bool CallRPCBool(string RPCName, object Params)
@@ -351,7 +351,7 @@ namespace FENLEVEL.VC.Common.VueCentric
 			}
 
 			// Else, we are on a foreign thread, have FENLEVEL.VC.Common.Threading.UiSyncContext invoke synchronously on the UI thread.
-			return UiSyncContext.OnUI(() => this._session.CallRPCBool(RPCName, Params));
+			return UiSyncContext.OnUI(() => this.CallRPCBool(RPCName, Params));
 		}
 
 		public DateTime CallRPCDate(string RPCName, object Params)
