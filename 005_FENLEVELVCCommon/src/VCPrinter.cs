@@ -70,18 +70,6 @@ namespace FENLEVEL.VC.Common
         }
 
         /// <summary>
-        /// Destructor releases the print service
-        /// </summary>
-        ~VCPrinter()
-        {
-            // Because the service field is static, finalizing any one instance releases the COM
-            // object for everyone. The next VCPrintService call fetches it again.
-            if (FPrintService != null && System.Runtime.InteropServices.Marshal.IsComObject(FPrintService))
-                System.Runtime.InteropServices.Marshal.ReleaseComObject(FPrintService);
-            FPrintService = null;
-        }
-
-        /// <summary>
         /// Get module service and start it if necessary
         /// </summary>
         /// <returns>Reference to vcPrintX object</returns>
@@ -204,11 +192,11 @@ namespace FENLEVEL.VC.Common
         public static void PrintControl(Control control, string pageTitle, string header = DEFAULTHF, string footer = DEFAULTHF)
         {
             // A new list replaces any earlier job's lines. Its single entry is whatever the print
-            // service's Format returns for the title, header and footer.
+            // service's Format returns for the control's text with the title, header and footer.
             _printData = new ArrayList();
 
             // Prepend headers & footers to report
-            _printData.Add(VCPrintService().Format(Convert.ToString(1), pageTitle,
+            _printData.Add(VCPrintService().Format(control.Text, pageTitle,
                                                    header, footer, PAGEBREAK, 0, 0));
 
             // Starting at index 0 makes the first page begin with the first stored entry.
@@ -257,8 +245,10 @@ namespace FENLEVEL.VC.Common
         /// </summary>
         public static void ReleaseAll()
         {
-            // Only drops the cached reference, without ReleaseComObject. The next VCPrintService
-            // call looks the service up again.
+            // The service is shared by every caller, so it is released here, when asked, and not
+            // when an instance is finalized. The next VCPrintService call looks it up again.
+            if (FPrintService != null && System.Runtime.InteropServices.Marshal.IsComObject(FPrintService))
+                System.Runtime.InteropServices.Marshal.ReleaseComObject(FPrintService);
             FPrintService = null;
         }
 

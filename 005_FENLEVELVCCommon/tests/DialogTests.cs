@@ -105,7 +105,7 @@ namespace FENLEVEL.VC.Common.Tests
         }
 
         [Fact]
-        public void PrintControl_HandlesEachPageOnce()
+        public void PrintControl_PrintsTheControlsText_HandlingEachPageOnce()
         {
             Host.Ui(() =>
             {
@@ -113,10 +113,21 @@ namespace FENLEVEL.VC.Common.Tests
                 var doc = (PrintDocument)typeof(VCPrinter).GetField("_printDoc", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
                 doc.PrintController = new PreviewPrintController();
                 for (int i = 0; i < 2; i++)
-                    try { VCPrinter.PrintControl(new Button(), "Page"); } catch (InvalidPrinterException) { }
+                    try { VCPrinter.PrintControl(new TextBox { Text = "Blood pressure 120/80" }, "Page"); } catch (InvalidPrinterException) { }
                 var handlers = (PrintPageEventHandler)typeof(PrintDocument).GetFields(BindingFlags.NonPublic | BindingFlags.Instance)
                     .Single(f => f.FieldType == typeof(PrintPageEventHandler)).GetValue(doc);
                 Assert.Single(handlers.GetInvocationList());
+                var printed = (ArrayList)typeof(VCPrinter).GetField("_printData", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+                Assert.Contains("Blood pressure 120/80", printed[0].ToString());
+
+                // A printer that is finalized leaves the shared print service to its other users.
+                var service = VCPrinter.FPrintService;
+                var thread = new System.Threading.Thread(() => new VCPrinter());
+                thread.Start();
+                thread.Join();
+                System.GC.Collect();
+                System.GC.WaitForPendingFinalizers();
+                Assert.Same(service, VCPrinter.FPrintService);
             });
         }
     }
