@@ -2,7 +2,7 @@
  * Shows a list of strings in a two-column Windows Forms list, with a caption, a heading label and
  * column headers chosen by the caller. The constructor checks its arguments, stores them in
  * read-only fields and then fills the list through InitForm. A failure in either step is reported
- * through Utility.HandleError, and the form closes.
+ * through Utility.HandleError, and the form closes as soon as it is shown.
  */
 using System;
 using System.ComponentModel;
@@ -48,7 +48,7 @@ namespace FENLEVEL.VC.Common
 			{
 				// Each text argument must contain something other than whitespace. The thrown
 				// exception is caught below, so the caller sees no exception, only the error
-				// report and a closed form.
+				// report and a form that closes when shown.
 				if (string.IsNullOrEmpty(strFormCaption) || (string.IsNullOrEmpty(strFormCaption.Trim())))
 				{
 					throw (new Exception("Form Caption cannot be null or blank"));
@@ -87,7 +87,8 @@ namespace FENLEVEL.VC.Common
 			catch (Exception exc)
 			{
 				Utility.HandleError(MODULE_NAME,"frmDisplayTextData (Constructor)",exc);
-				Close();
+				// Closing before the handle exists would dispose the form the caller is given.
+				Load += (s, e) => Close();
 			}
 		}
 

@@ -23,9 +23,9 @@ namespace FENLEVEL.VC.Common.Tests
                 Assert.Contains("Name|DEMO,PATIENT ONE\nNote|a~b\n |blank first", forms[0].Text);
 
                 frmDisplayTextData blank = null;
-                forms = Host.Answer(() => blank = new frmDisplayTextData(rows, " ", "Label", "A", "B"), f => DialogResult.OK);
+                forms = Host.Answer(() => (blank = new frmDisplayTextData(rows, " ", "Label", "A", "B")).Show(), f => DialogResult.OK);
                 Assert.Contains("Form Caption cannot be null or blank", forms.Single().Text);
-                Assert.True(blank.IsDisposed);
+                Assert.True(blank.IsDisposed);   // closed as soon as it is shown
             });
         }
 
