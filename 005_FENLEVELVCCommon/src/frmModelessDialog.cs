@@ -3,8 +3,8 @@
  * allowance, sets the message text and places the form. The first form is centred, and later forms
  * step down and right from the last saved position, wrapping to the top-left corner when they
  * would leave the working area. The calling instance keeps that position and a cascade offset in
- * SaveState between calls. It also counts its own Load and FormClosed events to decide when to
- * re-centre.
+ * SaveState between calls. It also counts the Load and FormClosed events of the forms it makes,
+ * and centres the next form when none of them is open.
  */
 namespace FENLEVEL.VC.Common
 {
@@ -191,6 +191,10 @@ namespace FENLEVEL.VC.Common
             int junk;
             frmModelessDialog fm = new frmModelessDialog();
             fm.Text = title;
+            // Manual, so the position worked out below is the one the form opens at.
+            fm.StartPosition = FormStartPosition.Manual;
+            fm.Load += this.frmModelessDialog_Load;
+            fm.FormClosed += this.frmModelessDialog_FormClosed;
             
             // msg is known to be non-empty here, so the message is always what is appended. DlgMsg
             // is shared by all calls on this instance and is cleared again after the text is
@@ -213,18 +217,21 @@ namespace FENLEVEL.VC.Common
             int MsgWidth = (int)fm.CreateGraphics().MeasureString(fm.Text, fm.Font).Width + close;
 			int MsgHeight = fm.CaptionHeight;
 
-			for (int ctr = 0; ctr < DlgMsg.Length; ctr++)
+			foreach (string line in DlgMsg.ToString().Split('\n'))
 			{
-				SizeF size = fm.CreateGraphics().MeasureString(DlgMsg[ctr].ToString(), fm.Font);
+				SizeF size = fm.CreateGraphics().MeasureString(line, fm._lblMsg.Font);
 				MsgWidth = Math.Max(MsgWidth, (int)size.Width);
 				MsgHeight += (int)size.Height;
 			}
 			fm._lblMsg.Text = DlgMsg.ToString();
 			DlgMsg.Remove(0, DlgMsg.Length);
+			// The form fits the title and each line of the message, and the label fills it.
+			fm.ClientSize = new Size(MsgWidth, MsgHeight);
+			fm._lblMsg.Size = fm.ClientSize;
 
-            // Re-centring happens only while this instance's own Load/FormClosed counter reads 1.
-            // The new forms count their own events, so they do not change this counter.
-            if (this.FormCount == 1)
+            // Re-centring happens only while none of the forms this instance made is open: their
+            // Load and FormClosed events keep this instance's counter.
+            if (this.FormCount == 0)
             {
                 // DivRem does integer halving: a 1920-wide working area and a 320-wide form give X
                 // = 800.
@@ -234,8 +241,8 @@ namespace FENLEVEL.VC.Common
             }
             
             //  This block of code makes the form cascade allowing multiple forms to be opened at one time.
-            fm.Left = (int)Math.IEEERemainder(this.SaveState.LastPos.X + CaptionHeight, Screen.PrimaryScreen.WorkingArea.Width);
-            fm.Top = (int)Math.IEEERemainder(this.SaveState.LastPos.Y + CaptionHeight, Screen.PrimaryScreen.WorkingArea.Height);
+            fm.Left = (this.SaveState.LastPos.X + CaptionHeight) % Screen.PrimaryScreen.WorkingArea.Width;
+            fm.Top = (this.SaveState.LastPos.Y + CaptionHeight) % Screen.PrimaryScreen.WorkingArea.Height;
             // Both bounds are always tested, because the non-short-circuit | is used.
             if (fm.Left + fm.Width > Screen.PrimaryScreen.WorkingArea.Width | fm.Top + fm.Height > Screen.PrimaryScreen.WorkingArea.Height)
             {

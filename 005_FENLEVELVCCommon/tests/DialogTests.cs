@@ -44,6 +44,15 @@ namespace FENLEVEL.VC.Common.Tests
                 Assert.Equal(new[] { "Lab results", "Orders" }, forms.Select(f => f.Title));
                 Assert.Contains("New results are ready", forms[0].Text);
                 Assert.True(forms[1].Bounds.Left > forms[0].Bounds.Left && forms[1].Bounds.Top > forms[0].Bounds.Top);
+
+                // Eight open notes cascade from the centre and stay on screen; each shows its whole message.
+                var notes = new frmModelessDialog();
+                var open = Enumerable.Range(1, 8).Select(i => notes.ShowModelessDialog("Note " + i, "Two orders for DEMO,PATIENT ONE need signing before the shift ends\nand one result needs review", null, false)).ToList();
+                var area = Screen.PrimaryScreen.WorkingArea;
+                var label = open[0].Controls[0];
+                open.ForEach(f => f.Close());
+                Assert.All(open, f => Assert.True(f.Left >= 0 && f.Top >= 0 && f.Right <= area.Width && f.Bottom <= area.Height, f.Bounds.ToString()));
+                Assert.True(label.PreferredSize.Width <= label.Width && label.PreferredSize.Height <= label.Height, label.PreferredSize + " in " + label.Size);
             });
         }
 
