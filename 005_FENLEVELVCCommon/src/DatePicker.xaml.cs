@@ -1,8 +1,8 @@
 /*
  * Pairs a text box with a button that opens DateDialog, keeping both in step with the nullable
  * Value dependency property, which binds two-way by default. Typing a date the text box can parse
- * sets Value. A change to Value writes it back as MM/dd/yyyy. The button seeds the dialog from
- * Value and copies the chosen day back only on OK.
+ * sets Value and leaves the typed text as it is. Any other change to Value writes it back as
+ * MM/dd/yyyy. The button seeds the dialog from Value and copies the chosen day back only on OK.
  */
 using System;
 using System.Windows;
@@ -19,6 +19,10 @@ namespace FENLEVEL.VC.Common
     public partial class DatePicker : UserControl
     {
         public static readonly DependencyProperty ValueProperty;
+        /// <summary>
+        /// Set while Value is written from the text being typed.
+        /// </summary>
+        private bool _typing;
 
         public System.Nullable<DateTime> Value
         {
@@ -47,6 +51,8 @@ namespace FENLEVEL.VC.Common
                 valueString = ((System.Nullable<DateTime>)e.NewValue).Value.ToString("MM/dd/yyyy");
             }
             DatePicker datePicker = (DatePicker)source;
+            // A Value parsed from the user's typing leaves the box and its caret alone.
+            if (datePicker._typing) return;
             // unhook event handler
             datePicker.ValueBox.TextChanged -= datePicker.ValueBox_TextChanged;
             // The handler is unhooked while the text is written so the new text is not parsed
@@ -79,7 +85,9 @@ namespace FENLEVEL.VC.Common
             // Value back to null.
             if (DateTime.TryParse(ValueBox.Text, out date))
             {
-                Value = date;
+                _typing = true;
+                try { Value = date; }
+                finally { _typing = false; }
             }
         }
     }

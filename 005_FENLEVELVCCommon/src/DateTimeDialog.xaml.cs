@@ -31,7 +31,7 @@ namespace FENLEVEL.VC.Common
         private DateTime _value;
         /// <summary>
         /// Time text in "HH:mm" form, refreshed on every change of Value; it is copied into the
-        /// text box on load and read by the OK handler.
+        /// text box on load.
         /// </summary>
         private string _timeValue;
 
@@ -134,14 +134,15 @@ namespace FENLEVEL.VC.Common
         }
 
         /// <summary>
-        /// Turns shortcut text held in TimeValue into a time from the host clock. "T" or "N" alone
-        /// gives the current host time, "T-2" moves it back two days and "N-30" back thirty
-        /// minutes, and a suffix that is not an integer leaves the current time. The value is then
-        /// checked and clamped, and the dialog closes with a true result.
+        /// Turns shortcut text typed in the time box into a time from the host clock. "T" or "N"
+        /// alone gives the current host time, "T-2" moves it back two days and "N-30" back thirty
+        /// minutes, and a suffix that is not an integer leaves the current time. Other text is
+        /// taken as a typed time, as when the box loses focus (the default key leaves focus in the
+        /// box). The value is then checked and clamped, and the dialog closes with a true result.
         /// </summary>
         private void OK_Click(object sender, RoutedEventArgs e)
         {
-            string s = TimeValue.Trim().ToUpperInvariant();
+            string s = TxtTime.Text.Trim().ToUpperInvariant();
             if (s.StartsWith("N") || s.StartsWith("T"))
             {
                 var strings = s.Split(new[] { '-' }, StringSplitOptions.RemoveEmptyEntries);
@@ -167,6 +168,8 @@ namespace FENLEVEL.VC.Common
                     }
                 }
             }
+            else
+                TxtTime_OnLostFocus(TxtTime, e);
             DateTime val;
             // If the chosen value does not parse back from its own string form, it is reset to
             // host time and the dialog stays open without a result.
@@ -348,10 +351,10 @@ namespace FENLEVEL.VC.Common
 
         /// <summary>
         /// Text is accepted when it parses as a date-time and has at most five characters, as in
-        /// "14:35"; anything else shows a message and restores the last chosen hour and minute.
-        /// Accepted text is split at the colon and its numbers serve as list positions, which equal
-        /// the values because the items run in order from 0 and :00. The resulting selection change
-        /// updates Hour and Minute.
+        /// "14:35" or "3PM"; anything else shows a message and restores the last chosen hour and
+        /// minute. The parsed hour and minute serve as list positions, which equal the values
+        /// because the items run in order from 0 and :00. The resulting selection change updates
+        /// Hour and Minute.
         /// </summary>
         private void TxtTime_OnLostFocus(object sender, RoutedEventArgs e)
         {
@@ -370,11 +373,8 @@ namespace FENLEVEL.VC.Common
             }
             else
             {
-                var splitTxtTime = TxtTime.Text.Split(new[] { ':' });
-                var hour = splitTxtTime[0];
-                var minute = splitTxtTime[1];
-                LstHour.SelectedItem = LstHour.Items.GetItemAt(Convert.ToInt32(hour));
-                LstMinute.SelectedItem = LstMinute.Items.GetItemAt(Convert.ToInt32(minute));
+                LstHour.SelectedItem = LstHour.Items.GetItemAt(temp.Hour);
+                LstMinute.SelectedItem = LstMinute.Items.GetItemAt(temp.Minute);
             }
         }
     }
