@@ -3,7 +3,8 @@
  * below-normal background thread wakes every Interval milliseconds, drains the queue and hands
  * each request to a snapshot of the active loggers. A logger failure is routed to
  * LogService.FallbackLog. Construction adds the default loggers and starts the thread, and the EHR
- * shutdown event disposes the instance, which ends the loop and discards queued requests.
+ * shutdown event disposes the instance, which ends the loop and discards queued requests; requests
+ * logged after that are written at once on the caller's thread.
  */
 using FENLEVEL.VC.Common.Debugging;
 using FENLEVEL.VC.Common.Service.Logging.Loggers;
@@ -42,7 +43,8 @@ namespace FENLEVEL.VC.Common.Service.Logging {
       private bool _disposed = false;
       private bool _initialized = false;
       /// <summary>
-      /// Set by Dispose; the loop and _processLogRequests both check it and stop.
+      /// Set by Dispose; the loop and _processLogRequests both check it and stop (the latter not
+      /// once a shutdown is in process, when it runs on the logging caller's thread).
       /// </summary>
       private bool _disposing;
       private int _interval = 50;
@@ -59,11 +61,12 @@ namespace FENLEVEL.VC.Common.Service.Logging {
       private Thread _loggerThread;
 
       /// <summary>
-      /// Dispose runs first, so the request logged afterwards is queued and processed at once only
-      /// when _shutdownInProcess is set.
+      /// Dispose runs first and ends the thread; _shutdownInProcess is then set, so the request
+      /// logged afterwards, and every later one, is processed at once.
       /// </summary>
       private void _eventManager_EhrShutdownInProcess() {
          Dispose();
+         _shutdownInProcess = true;
          Log(LogRequest.Debug(Caller.Current(), "VcCommon Log thread is being dismantled. Logs are now written synchronously", "EHR Shutdown Detected"));
       }
 
@@ -175,7 +178,8 @@ namespace FENLEVEL.VC.Common.Service.Logging {
       /// <summary>
       /// Loggers are copied per request, so changes to the list take effect from the next request.
       /// A data object is turned into DataString before a logger sees the request. When _disposing
-      /// becomes true the method returns partway through, leaving the rest queued.
+      /// becomes true, outside a shutdown, the method returns partway through, leaving the rest
+      /// queued.
       /// </summary>
       private void _processLogRequests() {
          while (true) {
@@ -184,7 +188,7 @@ namespace FENLEVEL.VC.Common.Service.Logging {
                break;
             var loggers = _activeLoggers.ToArray();
             foreach (ILogger log in loggers) {
-               if (_disposing)
+               if (_disposing && !_shutdownInProcess)
                   return;
                try {
                   if (req.DataObject != null)
