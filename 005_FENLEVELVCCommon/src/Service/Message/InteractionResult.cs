@@ -1,5 +1,5 @@
 /*
- * Possible answers returned by IMessageService.Ask, numbered zero to four in order.
+ * Possible answers returned by IMessageService.Ask, numbered zero to five in order.
  */
 namespace FENLEVEL.VC.Common.Service.Message
 {
@@ -9,6 +9,7 @@ namespace FENLEVEL.VC.Common.Service.Message
         No,
         Ok,
         Cancel,
-        NoResponse
+        NoResponse,
+        Retry
     }
 }

@@ -150,13 +150,14 @@ namespace FENLEVEL.VC.Common.Service.Message {
          }
       }
       /// <summary>
-      /// Any Forms result other than OK, Cancel, Yes or No maps to NoResponse, which
+      /// Any Forms result other than OK, Cancel, Retry, Yes or No maps to NoResponse, which
       /// MessageService.Ask treats as unanswered.
       /// </summary>
       private InteractionResult _getResult(WFDialog rslt) {
          switch (rslt) {
             case WFDialog.OK: return InteractionResult.Ok;
             case WFDialog.Cancel: return InteractionResult.Cancel;
+            case WFDialog.Retry: return InteractionResult.Retry;
             case WFDialog.Yes: return InteractionResult.Yes;
             case WFDialog.No: return InteractionResult.No;
             default: return InteractionResult.NoResponse;

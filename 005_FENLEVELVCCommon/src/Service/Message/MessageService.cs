@@ -172,8 +172,8 @@ namespace FENLEVEL.VC.Common.Service.Message {
       }
 
       /// <summary>
-      /// Picks the first public constructor that takes no parameters or only optional ones, and
-      /// throws ArgumentException when there is none.
+      /// Picks the first public constructor that takes no parameters or only optional ones, calls
+      /// it with the optional parameters' defaults, and throws ArgumentException when there is none.
       /// </summary>
       private static T _buildService<T>() where T : IMessageService {
          Type bT = typeof(T);
@@ -181,7 +181,7 @@ namespace FENLEVEL.VC.Common.Service.Message {
          if (ctor == null) {
             throw new ArgumentException("The IMessageService type specified (" + bT.Name + ") does not have a parameterless constructor");
          }
-         T nT = (T)ctor.Invoke(null);
+         T nT = (T)ctor.Invoke(ctor.GetParameters().Select(p => p.DefaultValue).ToArray());
          return nT;
       }
 
@@ -192,9 +192,9 @@ namespace FENLEVEL.VC.Common.Service.Message {
       private static void _ensureService() {
          if (_isBeingRunInDesigner)
             return;
-         _setMessageBoxHost();
          if (_services.Count == 0)
             RegisterService<MessageBoxService>();
+         _setMessageBoxHost();
       }
       /// <summary>
       /// Frame 0 is this method and frame 1 the public MessageService method, so frame 2 is the
