@@ -108,10 +108,22 @@ namespace FENLEVEL.VC.Common.Debugging
 			// each call instead.
 			_sb.Length = 0;
 
-			var formatter = _supplier.FormatterFor(item.GetType());
-			formatter.Format(item, _supplier);
+			// A formatter that throws leaves the depths and the string cache as they were before
+			// the call, so later calls are not indented, cut off or referenced wrongly.
+			var tabDepth = _tabDepth;
+			try
+			{
+				var formatter = _supplier.FormatterFor(item.GetType());
+				formatter.Format(item, _supplier);
 
-			_insertLargeStringReferences();
+				_insertLargeStringReferences();
+			}
+			finally
+			{
+				_tabDepth = tabDepth;
+				_logicalDepth = 0;
+				_largeStringCache.Clear();
+			}
 
 			return _sb.ToString();
 		}

@@ -150,9 +150,9 @@ namespace FENLEVEL.VC.Common.VueCentric
         /// </summary>
         public static void ReleaseUnmanagedResources()
         {
-            // Nothing is rebuilt here. The next property read creates a new default provider.
-            _instance?.Dispose();
-            _instance = null;
+            // Nothing is rebuilt here. The next property read creates a new default provider. The
+            // setter logs a disposal error and drops the provider anyway.
+            Instance = null;
         }
 
         /// <summary>

@@ -420,10 +420,12 @@ namespace FENLEVEL.VC.Common.VueCentric {
 
         #region Background RPCs
 
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Synchronized)]
         private static void _ensureBackgroundLoopSetup() {
-            // Returns early while a live thread exists, so repeated Background* calls share one
-            // thread. After the loop returns at shutdown, IsAlive is false, but the Background*
-            // methods check the shutdown flag before reaching here.
+            // Runs for one caller at a time and returns early while a live thread exists, so
+            // repeated Background* calls share one thread. After the loop returns at shutdown,
+            // IsAlive is false, but the Background* methods check the shutdown flag before
+            // reaching here.
             if (_backgroundRpcThread != null && _backgroundRpcThread.IsAlive) { return; }
             // IsBackground lets the process exit even while the loop is sleeping or waiting.
             _backgroundRpcThread = new Thread(_backgroundRpcLoop) { Name = "Background RPC Thread", IsBackground = true };

@@ -132,8 +132,8 @@ namespace FENLEVEL.VC.Common.Debugging.Views
 		private string _getDescription(Type type)
 		{
 			// Inherited attributes are included, and only the first one's Description is used; a
-			// type without one gets a null description.
-			var attributes = type.GetCustomAttributes(typeof(Util.TypeDescriptionAttribute), true);
+			// type without one, or no type, gets a null description.
+			var attributes = type?.GetCustomAttributes(typeof(Util.TypeDescriptionAttribute), true);
 			if (attributes == null || attributes.Length == 0) return null;
 			return ((Util.TypeDescriptionAttribute)attributes[0]).Description;
 		}

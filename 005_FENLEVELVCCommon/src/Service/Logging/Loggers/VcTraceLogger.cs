@@ -45,6 +45,7 @@ namespace FENLEVEL.VC.Common.Service.Logging.Loggers
         public void Dispose()
         {
             _terminateLogging = true;
+            EventManager.EhrShutdownInProcess -= _eventManager_EhrShutdownInProcess;
 
             LogService.RemoveLoggers<VcTraceLogger>();
         }
