@@ -25,8 +25,8 @@ namespace EhrHost
 			};
 			new frmDisplayTextData(rows, "Patient data", "Current patient", "Field", "Value").ShowDialog();
 			var blank = new frmDisplayTextData(rows, " ", "Current patient", "Field", "Value");
-			blank.Show();
-			Console.WriteLine("blank caption: error shown, form closed when shown: " + blank.IsDisposed);
+			blank.ShowDialog();
+			Console.WriteLine("blank caption: error shown, form left open: " + blank.Visible);
 		}
 
 		[HostCommand("modeless", "frmModelessDialog: two cascading message windows left open (the host exits when they are closed); an empty title shows none")]
