@@ -26,7 +26,7 @@ namespace EdgeBrowserComponent
         /// <summary>
         /// Has no change callback, so this class itself does nothing when the height changes.
         /// </summary>
-        public static readonly DependencyProperty IconHeightProperty = DependencyProperty.Register(nameof(IconHeight), typeof(double), typeof(BrowserButton), new PropertyMetadata(30.0));
+        public static readonly DependencyProperty IconHeightProperty = DependencyProperty.Register(nameof(IconHeight), typeof(double), typeof(BrowserButton), new PropertyMetadata(Constants.DEFAULT_ICON_SIZE));
         
         public BrowserButton()
         {

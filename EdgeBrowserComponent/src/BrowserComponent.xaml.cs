@@ -23,7 +23,7 @@ namespace EdgeBrowserComponent
         /// sent to the view model until Address is set.
         /// </summary>
         public static readonly DependencyProperty AddressProperty = DependencyProperty.Register(nameof(Address), typeof(string), typeof(BrowserComponent), new PropertyMetadata("about:blank", _addressChanged));
-        public static readonly DependencyProperty ButtonSizeProperty = DependencyProperty.Register(nameof(ButtonSize), typeof(double), typeof(BrowserComponent), new PropertyMetadata(30.0));
+        public static readonly DependencyProperty ButtonSizeProperty = DependencyProperty.Register(nameof(ButtonSize), typeof(double), typeof(BrowserComponent), new PropertyMetadata(Constants.DEFAULT_ICON_SIZE));
         /// <summary>
         /// The default of EdgeChromium matches the view model's initial engine, and the callback
         /// runs only when a different value is set.

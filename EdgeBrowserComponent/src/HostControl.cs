@@ -51,7 +51,7 @@ namespace EdgeBrowserComponent
         /// These defaults of 30, true and false match the hosted component's defaults, so the
         /// getters agree with it before any setter runs.
         /// </summary>
-        private double _buttonSize = 30d;
+        private double _buttonSize = Constants.DEFAULT_ICON_SIZE;
         private bool _hideButtonText = true;
         private bool _hideToolbar = false;
         private System.ComponentModel.IContainer components = null;
@@ -96,9 +96,8 @@ namespace EdgeBrowserComponent
                 // 12.5 is kept.
                 if (double.IsNaN(value) || value < 1 || value > 100)
                 {
-                    double defaultValue = 30d;
-                    LogService.Info($"ButtonSize - Value being set is not a valid number. Setting default size of {defaultValue} instead.");
-                    _buttonSize = defaultValue;
+                    LogService.Info($"ButtonSize - Value being set is not a valid number. Setting default size of {Constants.DEFAULT_ICON_SIZE} instead.");
+                    _buttonSize = Constants.DEFAULT_ICON_SIZE;
                 }
                 else
                     _buttonSize = value;
