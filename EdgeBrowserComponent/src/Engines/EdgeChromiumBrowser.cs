@@ -127,13 +127,12 @@ public class EdgeChromiumBrowser : UserControl, INotifyPropertyChanged, IBrowser
     }
 
     private WebView2 _buildBrowser() {
-        var wv       = new WebView2();
-        var userData = _userDataFolder;
-        LogService.Debug($"Using UserDataFolder={userData}");
+        var wv = new WebView2();
+        LogService.Debug($"Using UserDataFolder={_userDataFolder}");
         // CreationProperties has to be set before the control initializes its core, which is why
         // it is assigned straight after construction.
         wv.CreationProperties = new CoreWebView2CreationProperties {
-            UserDataFolder = userData
+            UserDataFolder = _userDataFolder
         };
 
         wv.CoreWebView2InitializationCompleted += browser_CoreWebView2Ready;
