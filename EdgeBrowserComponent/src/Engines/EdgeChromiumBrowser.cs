@@ -135,7 +135,7 @@ public class EdgeChromiumBrowser : UserControl, INotifyPropertyChanged, IBrowser
             UserDataFolder = _userDataFolder
         };
 
-        wv.CoreWebView2InitializationCompleted += browser_CoreWebView2Ready;
+        wv.CoreWebView2InitializationCompleted += browser_CoreWebView2InitializationCompleted;
         wv.NavigationStarting += (x, e) => {
             CanRefresh = false;
             CanStop    = true;
@@ -163,7 +163,7 @@ public class EdgeChromiumBrowser : UserControl, INotifyPropertyChanged, IBrowser
         NotifyPropertyChanged(nameof(CurrentAddress));
     }
 
-    private void browser_CoreWebView2Ready(object sender, EventArgs e) {
+    private void browser_CoreWebView2InitializationCompleted(object sender, EventArgs e) {
         // Runs once the core exists, because CoreWebView2.Settings is only available from then on.
         _browser.CoreWebView2.Settings.AreDevToolsEnabled = false;
     }
