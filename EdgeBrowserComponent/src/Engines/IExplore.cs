@@ -121,13 +121,11 @@ namespace EdgeBrowserComponent.Engines {
                 CanRefresh = false;
             };
             wb.DocumentCompleted += (x, e) => {
-                {
-                    CanStop    = false;
-                    CanRefresh = true;
-                    // Read after completion so the stored address reflects the page that was
-                    // actually loaded rather than the one that was requested.
-                    CurrentAddress = Browser.Url.ToString();
-                };
+                CanStop    = false;
+                CanRefresh = true;
+                // Read after completion so the stored address reflects the page that was
+                // actually loaded rather than the one that was requested.
+                CurrentAddress = Browser.Url.ToString();
             };
             return wb;
         }
