@@ -61,8 +61,8 @@ namespace Costura
             Assembly[] assemblies = AppDomain.CurrentDomain.GetAssemblies();
             foreach (Assembly assembly in assemblies)
             {
-                AssemblyName name2 = assembly.GetName();
-                if (string.Equals(name2.Name, name.Name, StringComparison.InvariantCultureIgnoreCase) && string.Equals(CultureToString(name2.CultureInfo), CultureToString(name.CultureInfo), StringComparison.InvariantCultureIgnoreCase))
+                AssemblyName loadedName = assembly.GetName();
+                if (string.Equals(loadedName.Name, name.Name, StringComparison.InvariantCultureIgnoreCase) && string.Equals(CultureToString(loadedName.CultureInfo), CultureToString(name.CultureInfo), StringComparison.InvariantCultureIgnoreCase))
                 {
                     return assembly;
                 }
@@ -72,11 +72,11 @@ namespace Costura
 
         private static void CopyTo(Stream source, Stream destination)
         {
-            byte[] array = new byte[81920];
+            byte[] buffer = new byte[81920];
             int count;
-            while ((count = source.Read(array, 0, array.Length)) != 0)
+            while ((count = source.Read(buffer, 0, buffer.Length)) != 0)
             {
-                destination.Write(array, 0, count);
+                destination.Write(buffer, 0, count);
             }
         }
 
@@ -114,9 +114,9 @@ namespace Costura
 
         private static byte[] ReadStream(Stream stream)
         {
-            byte[] array = new byte[stream.Length];
-            stream.Read(array, 0, array.Length);
-            return array;
+            byte[] data = new byte[stream.Length];
+            stream.Read(data, 0, data.Length);
+            return data;
         }
 
         /// <summary>
@@ -126,13 +126,13 @@ namespace Costura
         /// </summary>
         private static Assembly ReadFromEmbeddedResources(Dictionary<string, string> assemblyNames, Dictionary<string, string> symbolNames, AssemblyName requestedAssemblyName)
         {
-            string text = requestedAssemblyName.Name.ToLowerInvariant();
+            string resourceKey = requestedAssemblyName.Name.ToLowerInvariant();
             if (requestedAssemblyName.CultureInfo != null && !string.IsNullOrEmpty(requestedAssemblyName.CultureInfo.Name))
             {
-                text = requestedAssemblyName.CultureInfo.Name + "." + text;
+                resourceKey = requestedAssemblyName.CultureInfo.Name + "." + resourceKey;
             }
             byte[] rawAssembly;
-            using (Stream stream = LoadStream(assemblyNames, text))
+            using (Stream stream = LoadStream(assemblyNames, resourceKey))
             {
                 if (stream == null)
                 {
@@ -140,11 +140,11 @@ namespace Costura
                 }
                 rawAssembly = ReadStream(stream);
             }
-            using (Stream stream2 = LoadStream(symbolNames, text))
+            using (Stream symbolStream = LoadStream(symbolNames, resourceKey))
             {
-                if (stream2 != null)
+                if (symbolStream != null)
                 {
-                    byte[] rawSymbolStore = ReadStream(stream2);
+                    byte[] rawSymbolStore = ReadStream(symbolStream);
                     return Assembly.Load(rawAssembly, rawSymbolStore);
                 }
             }
