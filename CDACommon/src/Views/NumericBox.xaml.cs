@@ -131,13 +131,13 @@ namespace CDACommon.Views
                 nameof(Value),
                 typeof(int?),
                 typeof(NumericBox),
-                new FrameworkPropertyMetadata(0, FrameworkPropertyMetadataOptions.BindsTwoWayByDefault, OnSomeValuePropertyChanged));
+                new FrameworkPropertyMetadata(0, FrameworkPropertyMetadataOptions.BindsTwoWayByDefault, OnValueChanged));
 
         /// <summary>
         /// Unlike FloatNumberBox, the text is always rewritten from the new value, e.g. 7 gives
         /// "7", and the handlers are detached so this does not loop back into value_TextChanged.
         /// </summary>
-        private static void OnSomeValuePropertyChanged(DependencyObject target, DependencyPropertyChangedEventArgs e)
+        private static void OnValueChanged(DependencyObject target, DependencyPropertyChangedEventArgs e)
         {
             var numBox = target as NumericBox;
 
