@@ -32,13 +32,13 @@ namespace CDACommon.Views
         /// Restarted on each text change, so Value is only updated after typing pauses for
         /// _textInputDelayMs.
         /// </summary>
-        private readonly TimerReturnOnDispatcher _textInputhDelayTimer;
+        private readonly TimerReturnOnDispatcher _textInputDelayTimer;
         private readonly double _textInputDelayMs;
 
         public FloatNumberBox()
         {
             InitializeComponent();
-            _textInputhDelayTimer = new TimerReturnOnDispatcher();
+            _textInputDelayTimer = new TimerReturnOnDispatcher();
             _textInputDelayMs = 500;
 
             // Replaces the metadata default of 100 for this instance, so a box with no Maximum set
@@ -113,7 +113,7 @@ namespace CDACommon.Views
             // as "-" or "3." at once while Value waits for the timer.
             SetCurrentValue(RawTextProperty, tb.Text); //Binding directly to Text property doesn't update automatically whiledepedency prop of type string does
 
-            TextInputhDelayStartTimer();
+            TextInputDelayStartTimer();
         }
 
 
@@ -309,10 +309,10 @@ namespace CDACommon.Views
         }
         #endregion
 
-        private void TextInputhDelayStartTimer()
+        private void TextInputDelayStartTimer()
         {
-            _textInputhDelayTimer.Stop();
-            _textInputhDelayTimer.Start(_textInputDelayMs, UpdateValueFromText);
+            _textInputDelayTimer.Stop();
+            _textInputDelayTimer.Start(_textInputDelayMs, UpdateValueFromText);
         }
 
         /// <summary>

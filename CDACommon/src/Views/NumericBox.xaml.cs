@@ -24,7 +24,7 @@ namespace CDACommon.Views
         /// fail.
         /// </summary>
         private readonly Regex _numMatch;
-        private readonly TimerReturnOnDispatcher _textInputhDelayTimer;
+        private readonly TimerReturnOnDispatcher _textInputDelayTimer;
         private readonly double _textInputDelayMs;
         /// <summary>
         /// Last integer parsed from the text, held until the commit timer copies it into Value;
@@ -35,7 +35,7 @@ namespace CDACommon.Views
         public NumericBox()
         {
             InitializeComponent();
-            _textInputhDelayTimer = new TimerReturnOnDispatcher();
+            _textInputDelayTimer = new TimerReturnOnDispatcher();
             _textInputDelayMs = 500;
             _numMatch = new Regex(@"^-?\d+$");
 
@@ -105,7 +105,7 @@ namespace CDACommon.Views
                 _textValue = System.Convert.ToInt32(tb.Text);
             }
             // Each change restarts the delay, so only the last pause in typing commits.
-            TextInputhDelayStartTimer();
+            TextInputDelayStartTimer();
         }
 
 
@@ -225,10 +225,10 @@ namespace CDACommon.Views
         }
         #endregion
 
-        private void TextInputhDelayStartTimer()
+        private void TextInputDelayStartTimer()
         {
-            _textInputhDelayTimer.Stop();
-            _textInputhDelayTimer.Start(_textInputDelayMs, UpdateValueFromText);
+            _textInputDelayTimer.Stop();
+            _textInputDelayTimer.Start(_textInputDelayMs, UpdateValueFromText);
         }
 
         private void UpdateValueFromText()
