@@ -403,14 +403,13 @@ namespace CDACommon.Views
         /// </summary>
         private string FormatAsText(double val)
         {
-            var numBox = this;
-            if (numBox.MaxPrecision < 1)
+            if (MaxPrecision < 1)
             {
                 return val.ToString("0.##", CultureInfo.InvariantCulture);
             }
             else
             {
-                return val.ToString("0." + new string('#', numBox.MaxPrecision), CultureInfo.InvariantCulture);
+                return val.ToString("0." + new string('#', MaxPrecision), CultureInfo.InvariantCulture);
             }
         }
     }
