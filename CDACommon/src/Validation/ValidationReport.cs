@@ -305,11 +305,11 @@ namespace CDACommon.Validation
                 {
                     header = header.PreviousSibling;
                 }
-                var ns = header.Attr("id");
+                var patternId = header.Attr("id");
 
                 // A pattern ID listed in the rule file's errors phase makes the finding an Error,
                 // and every other pattern gives a Warning.
-                var lvl = result.IsErrorID(ns)
+                var lvl = result.IsErrorID(patternId)
                     ? ValidationResultLevel.Error
                     : ValidationResultLevel.Warning;
 
