@@ -95,13 +95,13 @@ namespace CDACommon.Validation
                     // and 3 warnings gives true, while 1 error and 3 warnings gives false. The
                     // setter stores an explicit choice that replaces this default, and it raises
                     // no change notification.
-                    this._expandWarnings = new bool?(this.HasWarnings && !this.HasErrors);
+                    this._expandWarnings = this.HasWarnings && !this.HasErrors;
                 }
                 return this._expandWarnings.Value;
             }
             set
             {
-                this._expandWarnings = new bool?(value);
+                this._expandWarnings = value;
             }
         }
         public bool HasErrors
@@ -313,8 +313,7 @@ namespace CDACommon.Validation
                     ? ValidationResultLevel.Error
                     : ValidationResultLevel.Warning;
 
-                var valFail = new ValidationItem(id, location, test, text, lvl, cda, cdaNs);
-                ValidationFailures.Add(valFail);
+                ValidationFailures.Add(new ValidationItem(id, location, test, text, lvl, cda, cdaNs));
             }
 
 
