@@ -68,8 +68,8 @@ namespace CDACommon.Views.DocumentViewer
             InitializeComponent();
             // The manager is typed to SectionDefinition, so lstSections' items must be
             // SectionDefinition objects for drops to reach the handler below.
-            var _sectionDragDropManager = new ListViewDragDropManager<SectionDefinition>(lstSections);
-                        _sectionDragDropManager.ProcessDrop += SectionDragDropMgr_ProcessDrop;
+            var sectionDragDropManager = new ListViewDragDropManager<SectionDefinition>(lstSections);
+            sectionDragDropManager.ProcessDrop += SectionDragDropMgr_ProcessDrop;
         }
 
         void SectionDragDropMgr_ProcessDrop(object sender, ProcessDropEventArgs<SectionDefinition> e)
