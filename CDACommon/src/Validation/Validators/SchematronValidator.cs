@@ -72,23 +72,23 @@ namespace CDACommon.Validation.Validators
             // resolverDir lets includes inside them resolve against that directory.
             string sourceDir = Path.GetDirectoryName(schematronPath) + @"\";
 
-            string pipelineXslt = sourceDir + @"iso_dsdl_include.xsl";
-            string pipelineXslt2 = sourceDir + @"iso_abstract_expand.xsl";
-            string pipelineXslt3 = sourceDir + @"iso_svrl_for_xslt1.xsl";
+            string includeXsltPath = sourceDir + @"iso_dsdl_include.xsl";
+            string expandXsltPath = sourceDir + @"iso_abstract_expand.xsl";
+            string svrlXsltPath = sourceDir + @"iso_svrl_for_xslt1.xsl";
 
             var resolverDir = new Uri(sourceDir);
 
             using (var sourceSch = File.OpenRead(schematronPath))
-            using (var pipeline1 = File.OpenRead(pipelineXslt))
-            using (var pipeline2 = File.OpenRead(pipelineXslt2))
-            using (var pipeline3 = File.OpenRead(pipelineXslt3))
+            using (var includeXslt = File.OpenRead(includeXsltPath))
+            using (var expandXslt = File.OpenRead(expandXsltPath))
+            using (var svrlXslt = File.OpenRead(svrlXsltPath))
             {
                 // The innermost transform runs first: it resolves includes, then expands abstract
                 // patterns, then produces a stylesheet that writes SVRL. This order is needed
                 // because each stage expects the output of the one before it.
                 Stream sourceSchPrepped = XSLTransform.Transform(
                      XSLTransform.Transform(
-                     XSLTransform.Transform(sourceSch, pipeline1, resolverDir), pipeline2, resolverDir), pipeline3, resolverDir);
+                     XSLTransform.Transform(sourceSch, includeXslt, resolverDir), expandXslt, resolverDir), svrlXslt, resolverDir);
 
                 // Applies the compiled stylesheet to the document, and the SVRL output is read as
                 // text for ValidationReport.
