@@ -48,7 +48,7 @@ namespace CDACommon.Views.Helpers
             var htmlBody = e.NewValue?.ToString() ?? "";
             if (string.IsNullOrWhiteSpace(htmlBody))
             {
-                htmlBody = @"<!DOCTYPE html><html><body></body></html>";
+                htmlBody = BlankPage;
             }
             webBrowser.NavigateToString(htmlBody);
         }
