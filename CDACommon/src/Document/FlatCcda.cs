@@ -261,8 +261,8 @@ namespace CDACommon.Document {
         /// </summary>
         private void ResetSectionList() {
             if (this.Sections != null) {
-                foreach (SectionDefinition ox in this.Sections)
-                    ox.PropertyChanged -= new PropertyChangedEventHandler(this.Section_PropertyChanged);
+                foreach (SectionDefinition section in this.Sections)
+                    section.PropertyChanged -= new PropertyChangedEventHandler(this.Section_PropertyChanged);
             }
 
             IEnumerable<XmlNode> nodes = this.SelectNodes(@"/ClinicalDocument/component/structuredBody/component/section").Cast<XmlNode>();
@@ -274,8 +274,8 @@ namespace CDACommon.Document {
 
             this.Sections = nodes.Select(x => new SectionDefinition(x, i++)).Where(x => !string.IsNullOrEmpty(x.SectionID)).AsObservable();
 
-            foreach (SectionDefinition ox in this.Sections) {
-                ox.PropertyChanged += new PropertyChangedEventHandler(this.Section_PropertyChanged);
+            foreach (SectionDefinition section in this.Sections) {
+                section.PropertyChanged += new PropertyChangedEventHandler(this.Section_PropertyChanged);
             }
 
         }
