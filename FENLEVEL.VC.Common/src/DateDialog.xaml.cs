@@ -31,16 +31,16 @@ namespace FENLEVEL.VC.Common
         private string _timeValue;
         public DateDialog()
         {
-            // [1.Q] Set the Data context to this instance
+            // Set the Data context to this instance
             DataContext = this;
 
-            // [2.Q] Now intialize the dialog XAML
+            // Now intialize the dialog XAML
             InitializeComponent();
 
             // Stops the calendar from paging past today, so later months cannot be shown.
             Calendar.DisplayDateEnd = DateTime.Today;
 
-            // [4.Q] Add a handler that will fire when the mouse is clicked
+            // Add a handler that will fire when the mouse is clicked
             // If we have captured a child CalendarItem, then release it to
             // make Day selection work
             this.PreviewMouseUp += new MouseButtonEventHandler(DateDialog_PreviewMouseUp);
