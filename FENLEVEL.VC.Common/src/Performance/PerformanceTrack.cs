@@ -272,17 +272,17 @@ namespace FENLEVEL.VC.Common.Performance {
          public override string ToString() {
             StringBuilder sb = new StringBuilder();
 
-            long childMs = TotalMs,
-                 totalPointMs = TotalMs;
+            long totalMs = TotalMs,
+                 selfMs = TotalMs;
             foreach (PerformancePoint child in ChildPoints) {
-               totalPointMs -= child.TotalMs;
+               selfMs -= child.TotalMs;
             }
 
             if (StopTime != 0) {
-               if (totalPointMs == childMs) {
+               if (selfMs == totalMs) {
                   sb.Append($"({TotalMs}ms) ");
                } else {
-                  sb.Append($"({totalPointMs}ms / Total {TotalMs}ms) ");
+                  sb.Append($"({selfMs}ms / Total {TotalMs}ms) ");
                }
             }
             if (Location != null) {
