@@ -103,8 +103,7 @@ namespace FENLEVEL.VC.Common.Performance {
             pt = new PerformanceTrack(trackId);
             Tracks.Add(trackId, pt);
          }
-         TrackingToken tt = pt._openToken(location);
-         return tt;
+         return pt._openToken(location);
       }
 
       private bool _isClosed = false;
@@ -125,12 +124,12 @@ namespace FENLEVEL.VC.Common.Performance {
          if (_isClosed) {
             throw new InvalidOperationException("Cannot open a new point--the track is closed.");
          }
-         TrackingToken pp = new TrackingToken(this, location);
-         ActivePoint = pp.Point;
+         TrackingToken token = new TrackingToken(this, location);
+         ActivePoint = token.Point;
          if (RootPoint == null) {
-            RootPoint = pp.Point;
+            RootPoint = token.Point;
          }
-         return pp;
+         return token;
       }
 
       /// <summary>
@@ -167,8 +166,7 @@ namespace FENLEVEL.VC.Common.Performance {
             sb.AppendLine(_logPoint(child, depth + 1));
          }
 
-         string rslts = sb.ToString().TrimEnd(new[] { ' ', '\n', '\r', '\t' });
-         return rslts;
+         return sb.ToString().TrimEnd(new[] { ' ', '\n', '\r', '\t' });
       }
 
       /// <summary>
