@@ -1169,17 +1169,17 @@ namespace FENLEVEL.VC.Common.VueCentric
 			System.Console.WriteLine("VcCommon ThreadBoundSession is releasing the ICSS_Session instance");
 			try
 			{
-				// ret is the reference count that ReleaseComObject reports for the wrapper after
+				// remaining is the reference count that ReleaseComObject reports for the wrapper after
 				// this release. A value of 0 means the wrapper no longer holds the underlying
 				// object.
-				int ret = Marshal.ReleaseComObject(this._session);
+				int remaining = Marshal.ReleaseComObject(this._session);
 			
 				// The logging below is skipped when running on the finalizer thread, and that
 				// includes the Caller.MyCaller lookup used to name the calling method.
 				if (!FinalizerThreadDetector.IsInFinalizerThread)
 				{
-					Caller _ = Caller.MyCaller();
-					string str = $"ThreadBoundSession released ICSS_Session. Remaining ({ret}) - Caller ({_.Method.DeclaringType.FullName}.{_.Method.Name})";
+					Caller caller = Caller.MyCaller();
+					string str = $"ThreadBoundSession released ICSS_Session. Remaining ({remaining}) - Caller ({caller.Method.DeclaringType.FullName}.{caller.Method.Name})";
 					Console.WriteLine(str);
 					Debug.WriteLine(str);
 				}
