@@ -112,11 +112,11 @@ namespace FENLEVEL.VC.Common
                                         allowPrint, 
                                         modal);
             }
-            catch (Exception excenp)
+            catch (Exception exception)
             {
                 // Failures, including a missing print service, appear only in a message box. The
                 // method still returns 0.
-                MessageBox.Show("CreateReportBox Error: " + excenp.Message);
+                MessageBox.Show("CreateReportBox Error: " + exception.Message);
             }
             return 0;
         }
