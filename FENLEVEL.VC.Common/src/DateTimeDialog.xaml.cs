@@ -183,10 +183,10 @@ namespace FENLEVEL.VC.Common
             // When future times are blocked, a value later than the host's current time is
             // replaced by that time and the dialog still closes with a true result. The field is
             // written directly, so no change notification is raised.
-            var c_currentDateTime = VueCentric.Context.Session.HostDateTime;
-            if (PreventFutureDates && _value > c_currentDateTime)
+            var currentDateTime = VueCentric.Context.Session.HostDateTime;
+            if (PreventFutureDates && _value > currentDateTime)
             {
-                _value = c_currentDateTime;
+                _value = currentDateTime;
                 MessageBox.Show("The Time you selected is in the future.  Time will be set to current time.");
             }
             DialogResult = true;
@@ -262,8 +262,8 @@ namespace FENLEVEL.VC.Common
 
             foreach (ListBoxItem li in lst.SelectedItems)
             {
-                string temptTimeValue = li.Content.ToString().Replace(":", "");
-                Minute = Convert.ToInt32(temptTimeValue);
+                string minuteText = li.Content.ToString().Replace(":", "");
+                Minute = Convert.ToInt32(minuteText);
             }
 
             DisplayTime();
