@@ -48,15 +48,15 @@ namespace FENLEVEL.VC.Common.Service.Message {
       /// already exists; other types get a new instance on every call.
       /// </summary>
       public static void RegisterService<T>() where T : IMessageService {
-         Type tType = typeof(T);
-         if (tType.HasAttribute<SingleInstanceAttribute>(false)) {
-            var exService = (T)_services.FirstOrDefault(x => x.GetType() == tType);
-            if (exService != null) {
+         Type type = typeof(T);
+         if (type.HasAttribute<SingleInstanceAttribute>(false)) {
+            var existing = (T)_services.FirstOrDefault(x => x.GetType() == type);
+            if (existing != null) {
                return;
             }
          }
-         T t = _buildService<T>();
-         _services.Add(t);
+         T service = _buildService<T>();
+         _services.Add(service);
       }
 
       /// <summary>
@@ -65,8 +65,8 @@ namespace FENLEVEL.VC.Common.Service.Message {
       /// </summary>
       public static void UnRegister<T>() where T : IMessageService {
          IEnumerable<IMessageService> toRemove = _services.Where(x => x is T).ToArray();
-         foreach (IMessageService t in toRemove)
-            _services.Remove(t);
+         foreach (IMessageService service in toRemove)
+            _services.Remove(service);
       }
       /// <summary>
       /// The Closed handler is attached only on first registration, so repeated calls add no extra
@@ -176,13 +176,12 @@ namespace FENLEVEL.VC.Common.Service.Message {
       /// it with the optional parameters' defaults, and throws ArgumentException when there is none.
       /// </summary>
       private static T _buildService<T>() where T : IMessageService {
-         Type bT = typeof(T);
-         ConstructorInfo ctor = bT.GetConstructors().FirstOrDefault(x => x.GetParameters().Length == 0 || x.GetParameters().All(s => s.IsOptional));
+         Type type = typeof(T);
+         ConstructorInfo ctor = type.GetConstructors().FirstOrDefault(x => x.GetParameters().Length == 0 || x.GetParameters().All(s => s.IsOptional));
          if (ctor == null) {
-            throw new ArgumentException("The IMessageService type specified (" + bT.Name + ") does not have a parameterless constructor");
+            throw new ArgumentException("The IMessageService type specified (" + type.Name + ") does not have a parameterless constructor");
          }
-         T nT = (T)ctor.Invoke(ctor.GetParameters().Select(p => p.DefaultValue).ToArray());
-         return nT;
+         return (T)ctor.Invoke(ctor.GetParameters().Select(p => p.DefaultValue).ToArray());
       }
 
       /// <summary>
