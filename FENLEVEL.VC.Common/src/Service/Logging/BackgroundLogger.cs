@@ -77,8 +77,8 @@ namespace FENLEVEL.VC.Common.Service.Logging {
       internal void AddLogger<T>(bool exclusive = false) where T : ILogger {
          if (exclusive)
             this.RemoveLoggers<T>();
-         ILogger l = Activator.CreateInstance<T>();
-         _activeLoggers.Add(l);
+         ILogger logger = Activator.CreateInstance<T>();
+         _activeLoggers.Add(logger);
       }
 
       internal void AddLogger(ILogger logger) {
@@ -107,22 +107,22 @@ namespace FENLEVEL.VC.Common.Service.Logging {
       /// Matches the exact type, so loggers of subclasses of T remain.
       /// </summary>
       internal void RemoveLoggers<T>() where T : ILogger {
-         ILogger[] logs = _activeLoggers.Where(x => x.GetType() == typeof(T)).ToArray();
-         foreach (ILogger t in logs) {
-            _activeLoggers.Remove(t);
+         ILogger[] matching = _activeLoggers.Where(x => x.GetType() == typeof(T)).ToArray();
+         foreach (ILogger logger in matching) {
+            _activeLoggers.Remove(logger);
          }
       }
 
       internal void RemoveLoggers(Func<ILogger, bool> shouldRemove) {
-         ILogger[] logs = _activeLoggers.Where(x => shouldRemove(x)).ToArray();
-         foreach (ILogger t in logs) {
-            _activeLoggers.Remove(t);
+         ILogger[] matching = _activeLoggers.Where(x => shouldRemove(x)).ToArray();
+         foreach (ILogger logger in matching) {
+            _activeLoggers.Remove(logger);
          }
       }
 
       internal void RemoveLoggers(params ILogger[] loggers) {
-         foreach (ILogger t in loggers) {
-            _activeLoggers.Remove(t);
+         foreach (ILogger logger in loggers) {
+            _activeLoggers.Remove(logger);
          }
       }
 
