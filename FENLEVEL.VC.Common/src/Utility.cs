@@ -46,7 +46,7 @@ namespace FENLEVEL.VC.Common
         /// Split set for TextToList, which first collapses each CR-LF pair to a single CR so a pair
         /// yields one break, then splits on either character.
         /// </summary>
-        private static readonly char[] CRLF1 = new char[] { '\r', '\n' };// same as "\r\n"
+        private static readonly char[] CRLF_CHARS = new char[] { '\r', '\n' };// same as "\r\n"
 
         public const string CR = "\r";
         public const string LF = "\n";
@@ -193,11 +193,9 @@ namespace FENLEVEL.VC.Common
             // entirely upper case as they are. With it, 'BLOOD PRESSURE' becomes 'Blood Pressure'.
             // The current thread's culture decides the casing rules.
             string lower = text.ToLower();
-            CultureInfo cI = System.Threading.Thread.CurrentThread.CurrentCulture;
-            TextInfo tI = cI.TextInfo;
-            string mixed = tI.ToTitleCase(lower);
-
-            return mixed;
+            CultureInfo culture = System.Threading.Thread.CurrentThread.CurrentCulture;
+            TextInfo textInfo = culture.TextInfo;
+            return textInfo.ToTitleCase(lower);
         }
 
         public static void MixedCaseList(ArrayList list)
@@ -334,7 +332,7 @@ namespace FENLEVEL.VC.Common
             // Example: 'a\r\nb\nc' becomes 'a\rb\nc' and then a, b, c. An empty string still
             // yields one empty entry, a count of 1, and a trailing CRLF adds a final empty entry.
             // data must not be null.
-            list.AddRange(data.Replace(CRLF, "\r").Split(CRLF1));
+            list.AddRange(data.Replace(CRLF, "\r").Split(CRLF_CHARS));
             return list.Count;
         }
 
@@ -815,7 +813,7 @@ namespace FENLEVEL.VC.Common
         public static StringCollection ParseTextLines(string text)
         {
             var parsedLines = new StringCollection();
-            const int dleLen = 2;
+            const int crlfLen = 2;
             string line = null;
             try
             {
@@ -843,7 +841,7 @@ namespace FENLEVEL.VC.Common
                         // found CRLF somwhere in the string (at its beginning for a blank line)
                         line = text.Substring(0, loc);
                         // Extract text data up to but not including the CRLF
-                        text = text.Substring(loc + dleLen); // Strip extracted data 
+                        text = text.Substring(loc + crlfLen); // Strip extracted data 
                     }
                     else
                     {
@@ -1482,17 +1480,17 @@ namespace FENLEVEL.VC.Common
         /// shown and an empty string is returned. Only the User service is released here, because
         /// the session stays owned by the caller.
         /// </summary>
-        private static string GetCurrentUserElectronicSignatureCode(ref ICSS_Session xSession)
+        private static string GetCurrentUserElectronicSignatureCode(ref ICSS_Session session)
         {
             ICSS_User user = null;
             try
             {
-                if (xSession == null || xSession.SessionID <= 0)
+                if (session == null || session.SessionID <= 0)
                 {
                     throw new Exception("Passed session object is invalid!");
                 }
                 // create User service object
-                user = xSession.FindServiceByProgID("CSS_User.User") as ICSS_User;
+                user = session.FindServiceByProgID("CSS_User.User") as ICSS_User;
                 if (user.Handle <= 0)
                 {
                     throw new Exception("User context not set");
