@@ -462,7 +462,7 @@ namespace FENLEVEL.VC.Common
         /// </summary>
         public static DateTime NullDateTime = new DateTime();
 
-        public static bool IsDate2(string item, ref DateTime dateTime)
+        public static bool IsDayMonthYearDate(string item, ref DateTime dateTime)
         {
             int mi = 0;
             try
@@ -507,11 +507,11 @@ namespace FENLEVEL.VC.Common
         public static bool IsDate(string dateTimeS, ref DateTime dateTime)
         {
             // Any result other than NullDateTime counts as a date. Text TryParse can't read (null
-            // included) leaves NullDateTime and falls back to IsDate2.
+            // included) leaves NullDateTime and falls back to IsDayMonthYearDate.
             DateTime.TryParse(dateTimeS, out dateTime);
             if (dateTime.CompareTo(NullDateTime) != 0)
                 return true;
-            return IsDate2(dateTimeS, ref dateTime);
+            return IsDayMonthYearDate(dateTimeS, ref dateTime);
         }
 
         public static bool IsDate(string date)

@@ -83,10 +83,10 @@ namespace FENLEVEL.VC.Common.Tests
         [Theory]
         [InlineData("26-Jan-2003", true, "2003-01-26")]
         [InlineData("26-Foo-2003", false, null)]
-        public void IsDate2_ReadsDayMonthYear(string text, bool ok, string expected)
+        public void IsDayMonthYearDate_ReadsDayMonthYear(string text, bool ok, string expected)
         {
             var date = DateTime.MinValue;
-            Assert.Equal(ok, DateFunctions.IsDate2(text, ref date));
+            Assert.Equal(ok, DateFunctions.IsDayMonthYearDate(text, ref date));
             if (ok) Assert.Equal(expected, date.ToString("yyyy-MM-dd"));
         }
 

@@ -31,7 +31,7 @@ namespace EhrHost
 			Console.WriteLine("FormatAge of the patient: " + DateFunctions.FormatAge(Context.Patient.DOB));
 			Console.WriteLine("FormatAge of 10 days ago: " + DateFunctions.FormatAge(Context.Session.HostDateTime.AddDays(-10)));
 			var date = DateTime.MinValue;
-			Console.WriteLine($"IsDate 26-Jan-2003: {DateFunctions.IsDate2("26-Jan-2003", ref date)} {date:yyyy-MM-dd}; IsDate 'soon': {DateFunctions.IsDate("soon", ref date)}");
+			Console.WriteLine($"IsDate 26-Jan-2003: {DateFunctions.IsDayMonthYearDate("26-Jan-2003", ref date)} {date:yyyy-MM-dd}; IsDate 'soon': {DateFunctions.IsDate("soon", ref date)}");
 			var names = new ArrayList { "BLOOD PRESSURE", "HEART RATE" };
 			Utility.MixedCaseList(names);
 			Console.WriteLine("MixedCaseList: " + string.Join(", ", names.ToArray()));
