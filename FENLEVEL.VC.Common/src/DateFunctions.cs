@@ -143,16 +143,16 @@ namespace FENLEVEL.VC.Common
 
                 //for YYYY/M(D)/YYYY or M(D)/DD/YYYY or YYYY/DD/YYYY
                 date = date.Trim();
-                int v = MFunctions.PieceCount(date, "/");
+                int slashPieces = MFunctions.PieceCount(date, "/");
                 // Three slash pieces are month, day and year. The year keeps only its first four
                 // characters, so a time written after it is ignored here.
-                if (v == 3)
+                if (slashPieces == 3)
                 {
                     m = Convert.ToInt16(MFunctions.Piece(date, "/", 1));
                     d = Convert.ToInt16(MFunctions.Piece(date, "/", 2));
                     y =  Convert.ToInt16(MFunctions.Piece(date, "/", 3).Substring(0,4)) - 1700;
                 }
-                else if (v == 2) //M(D)/YYYY
+                else if (slashPieces == 2) //M(D)/YYYY
                 {
                     // With only a month and a year there is no day or time, so time is forced off
                     // and the day stays 0: "1/2003" gives 3030100.
@@ -160,7 +160,7 @@ namespace FENLEVEL.VC.Common
                     m = Convert.ToInt16(MFunctions.Piece(date, "/", 1));                   
                     y = Convert.ToInt16(MFunctions.Piece(date, "/", 2).Substring(0,4)) - 1700;
                 }
-                else if (v == 1) // YYYY
+                else if (slashPieces == 1) // YYYY
                 {
                     includeTime = false;
                     // A bare year gives 3030000 for "2003".
@@ -464,7 +464,7 @@ namespace FENLEVEL.VC.Common
 
         public static bool IsDayMonthYearDate(string item, ref DateTime dateTime)
         {
-            int mi = 0;
+            int month = 0;
             try
             {
                 System.Globalization.DateTimeFormatInfo dti = new System.Globalization.DateTimeFormatInfo();
@@ -472,29 +472,29 @@ namespace FENLEVEL.VC.Common
                 // Expects text such as "26-Jan-2003": the second '-' piece is matched against the
                 // abbreviated month names of a new DateTimeFormatInfo, which are the invariant
                 // English names.
-                string m = MFunctions.Piece(item, "-", 2);
-                foreach (string mo in dti.AbbreviatedMonthNames)
+                string monthName = MFunctions.Piece(item, "-", 2);
+                foreach (string name in dti.AbbreviatedMonthNames)
                 {
-                    if (mo == m)
+                    if (name == monthName)
                     {
-                        mi = i;
+                        month = i;
                         break;
                     }
                     i++;
                 }
                 // Only a recognised month carries on; otherwise, or if any step throws, the method
                 // returns false.
-                if (mi > 0)
+                if (month > 0)
                 {
-                    string dp = MFunctions.Piece(item, " ");
+                    string datePart = MFunctions.Piece(item, " ");
                     // Anything after the first space is treated as a time and added to the date as
                     // milliseconds.
-                    string tp = MFunctions.Piece(item, " ", 2, 99);
-                    int days = Utility.StrToIntDef(MFunctions.Piece(dp, "-"), 0);
-                    int year = Utility.StrToIntDef(MFunctions.Piece(dp, "-", 3), 0);
-                    dateTime = new DateTime(year, mi, days);
-                    if (tp.Length > 0)
-                        dateTime = dateTime.Date.AddMilliseconds(Convert.ToDouble(tp));
+                    string timePart = MFunctions.Piece(item, " ", 2, 99);
+                    int days = Utility.StrToIntDef(MFunctions.Piece(datePart, "-"), 0);
+                    int year = Utility.StrToIntDef(MFunctions.Piece(datePart, "-", 3), 0);
+                    dateTime = new DateTime(year, month, days);
+                    if (timePart.Length > 0)
+                        dateTime = dateTime.Date.AddMilliseconds(Convert.ToDouble(timePart));
                     return true;
                 }
             }
