@@ -55,7 +55,7 @@ namespace FENLEVEL.VC.Common
                 // and 3030131.24 becomes 3030201.
                 if (s.EndsWith(".24")) // 24 hours (set to 0 hours of the next day) add case
                 {
-                            s = DateToFMDateStr(FMStringToDate(s.Substring(0, 7)).AddDays(1));
+                            s = DateToFMDateStr(FMStringToDate(s.Substring(0, FM_DATE_ONLY)).AddDays(1));
                 }
                 // Characters 0-2 hold the year offset from 1700, 3-4 the month and 5-6 the day;
                 // the '.' sits at index 7, so time digits start at index 8.
@@ -293,7 +293,7 @@ namespace FENLEVEL.VC.Common
                 if (fmDate.Length == 0)
                     return NullDateTime;
                 // Unreadable text becomes 0, which FMDateToDate turns into NullDateTime.
-                return FMDateToDate(Convert.ToDouble(Utility.StrToFloatDef (fmDate, 0))); }catch{
+                return FMDateToDate(Utility.StrToFloatDef (fmDate, 0)); }catch{
                 return NullDateTime;
             }
         }
@@ -301,7 +301,7 @@ namespace FENLEVEL.VC.Common
         public static double FMDateStrToFMDate(string fmDate)
         {
             // Unreadable text gives 0 here, not the -1 that MakeFMDateTime uses.
-            return Convert.ToDouble(Utility.StrToFloatDef(fmDate, 0));
+            return Utility.StrToFloatDef(fmDate, 0);
         }
         
         public static string FormatFMDate(string fmDate)
@@ -435,7 +435,7 @@ namespace FENLEVEL.VC.Common
             DateTime dtValue;
             // Values shaped like a FileMan date take the numeric branch, and everything else is
             // parsed as ordinary text.
-            if (date.Length == 7 || (date.Length > 7 && date[7] == '.'))
+            if (date.Length == FM_DATE_ONLY || (date.Length > FM_DATE_ONLY && date[FM_DATE_ONLY] == '.'))
             {
                 dtValue = FMStringToDate(date);
                 if (IsNullDate(dtValue)) return "";
