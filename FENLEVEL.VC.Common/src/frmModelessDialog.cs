@@ -187,7 +187,7 @@ namespace FENLEVEL.VC.Common
                 // check for null.
                 return null;
             }
-            int close;
+            int closeAllowance;
             int junk;
             frmModelessDialog fm = new frmModelessDialog();
             fm.Text = title;
@@ -207,14 +207,14 @@ namespace FENLEVEL.VC.Common
             // single width (21 px).
             if (!noClose)
             {
-                close = ButtonWidth * 4;
+                closeAllowance = ButtonWidth * 4;
             }
             else
             {
-                close = ButtonWidth;
+                closeAllowance = ButtonWidth;
             }
 
-            int MsgWidth = (int)fm.CreateGraphics().MeasureString(fm.Text, fm.Font).Width + close;
+            int MsgWidth = (int)fm.CreateGraphics().MeasureString(fm.Text, fm.Font).Width + closeAllowance;
 			int MsgHeight = fm.CaptionHeight;
 
 			foreach (string line in DlgMsg.ToString().Split('\n'))
