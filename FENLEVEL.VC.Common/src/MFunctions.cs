@@ -264,22 +264,22 @@ namespace FENLEVEL.VC.Common
             if (source.Length == 0) return 0;
 
             // Splitting it into an array of strings
-            string[] ch = { delimiter };
+            string[] separators = { delimiter };
             // Split treats the whole delimiter as the separator, as Piece does, and the 10000
             // limit caps the count. "A^B^C" gives 3, and "A^" gives 2 because the trailing empty
             // piece counts.
-            string[] pieces = source.Split(ch, 10000, StringSplitOptions.None);
+            string[] pieces = source.Split(separators, 10000, StringSplitOptions.None);
             return pieces.Length;
         }
 
         // $R(X,N) -> RepeatStr(x,n)
         public static string RepeatStr(string source, int count)
         {
-            string Str = "";
+            string result = "";
 
             // A count of zero or less returns an empty string.
-            for (int Piece = 1; Piece <= count; Piece++) Str = Str + source;
-            return Str;
+            for (int i = 1; i <= count; i++) result = result + source;
+            return result;
         }
 
         // Set a piece without changing any other pieces
