@@ -34,15 +34,15 @@ namespace FENLEVEL.VC.Common
         {
             // The service is looked up on the current session by its class GUID. Reading
             // Context.Session creates the default context provider if none is held yet.
-            object pRet = Context.Session.FindServiceByCLSID(clsid);
-            if (pRet == null)
+            object result = Context.Session.FindServiceByCLSID(clsid);
+            if (result == null)
             {
                 // A lookup that finds nothing is reported as a plain Exception naming the service,
                 // not as a ContextException.
                 throw new Exception(string.Format("Unable to start {0} service.", service));
             }
 
-            return pRet;
+            return result;
         }
 
         /// <summary>
