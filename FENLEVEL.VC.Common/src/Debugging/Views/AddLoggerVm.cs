@@ -81,7 +81,7 @@ namespace FENLEVEL.VC.Common.Debugging.Views
 			}
 		}
 
-		private string _getCannotAddReason(Type logger)
+		private string _getCannotAddReason(Type loggerType)
 		{
 			// Only attributes declared directly on the type count, since inherit is false and the
 			// match is on the exact attribute type; a null result means the logger may be added.
