@@ -64,17 +64,17 @@ namespace FENLEVEL.VC.Common
 
         private void Button_Click(object sender, RoutedEventArgs e)
         {
-            DateDialog d = new DateDialog();
+            DateDialog dialog = new DateDialog();
             // An empty picker opens on the host date, and the dialog's Value setter drops the
             // time.
-            d.Value = Value ?? VueCentric.Context.Session.HostDateTime;
-            d.Owner = Window.GetWindow(this);
-            var isdone = d.ShowDialog();
-            if (isdone.HasValue && isdone.Value)
+            dialog.Value = Value ?? VueCentric.Context.Session.HostDateTime;
+            dialog.Owner = Window.GetWindow(this);
+            var dialogResult = dialog.ShowDialog();
+            if (dialogResult.HasValue && dialogResult.Value)
             {
                 // Only an OK result commits a value; Cancel or closing the window leaves Value as
                 // it was.
-                Value = d.Value;
+                Value = dialog.Value;
             }
         }
 
