@@ -228,13 +228,13 @@ namespace CIA_CSS
 			}
 		}
 
-		/// <summary>The connection to the server, made on first use from the RPMS_SERVER setting.</summary>
 		/// <summary>The setting from the environment, else from the application settings; null when neither has it.</summary>
 		private static string _setting(string name)
 		{
 			return Environment.GetEnvironmentVariable(name) ?? ConfigurationManager.AppSettings[name];
 		}
 
+		/// <summary>The connection to the server, made on first use from the RPMS_SERVER setting.</summary>
 		private BMXNetBroker _server()
 		{
 			lock (_lock)
