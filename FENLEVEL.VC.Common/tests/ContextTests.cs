@@ -1,4 +1,4 @@
-/* Jobs 1 and 2: Context and VCInit over the host session, and RpcClient's blocking, async and background calls to the RPMS stand-in. */
+/* Context and VCInit over the host session, and RpcClient's blocking, async and background calls to the RPMS stand-in. */
 using System;
 using System.Collections;
 using System.Collections.Generic;

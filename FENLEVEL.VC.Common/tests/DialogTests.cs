@@ -1,4 +1,4 @@
-/* Job 5: the WinForms dialogs under Xvfb, answered by Host.Answer. */
+/* The WinForms dialogs under Xvfb, answered by Host.Answer. */
 using System.Collections;
 using System.Collections.Specialized;
 using System.Linq;

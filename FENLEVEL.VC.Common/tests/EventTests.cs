@@ -1,4 +1,4 @@
-/* Job 3: host events: DesignModeTracker follows VIM.DESIGNMODE, CachedData (through CacheMonitor's VcEvents) follows patient and encounter changes. */
+/* Host events: DesignModeTracker follows VIM.DESIGNMODE, CachedData (through CacheMonitor's VcEvents) follows patient and encounter changes. */
 using System.Collections.Generic;
 using FENLEVEL.VC.Common.Data;
 using FENLEVEL.VC.Common.VueCentric;

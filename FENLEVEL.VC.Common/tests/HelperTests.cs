@@ -1,4 +1,4 @@
-/* Job 4: M and FileMan helpers, date functions, Utility's text, record and print-line helpers, RunImage. */
+/* M and FileMan helpers, date functions, Utility's text, record and print-line helpers, RunImage. */
 using System;
 using System.Collections;
 using System.Linq;

@@ -1,4 +1,4 @@
-/* Job 6: plain logic of the WPF-bound logging and performance parts (LogService itself can't load under Mono). */
+/* Plain logic of the WPF-bound logging and performance parts (LogService itself can't load under Mono). */
 using System.Threading;
 using FENLEVEL.VC.Common.Performance;
 using FENLEVEL.VC.Common.Service.Logging;
