@@ -881,8 +881,7 @@ namespace FENLEVEL.VC.Common
                 }
                 // ASCIIEncoding gives one byte per character and substitutes '?' for characters
                 // outside 0 to 127; null or empty input shows an error and returns null.
-                byte[] asciiValue = asciiData.GetBytes(inStr);
-                return asciiValue;
+                return asciiData.GetBytes(inStr);
             }
             catch (Exception e)
             {
@@ -911,8 +910,7 @@ namespace FENLEVEL.VC.Common
                 }
                 asciiValue[0] = Convert.ToByte(asciiCode);
                 char[] chars = asciiData.GetChars(asciiValue);
-                string convertedCharString = chars[0].ToString();
-                return convertedCharString;
+                return chars[0].ToString();
             }
             catch (Exception e)
             {
@@ -985,9 +983,7 @@ namespace FENLEVEL.VC.Common
                     // Count not found!
                     return 0;
                 }
-                int count = System.Convert.ToInt32(data.Substring(0, loc));
-
-                return count;
+                return System.Convert.ToInt32(data.Substring(0, loc));
             }
             catch (Exception e)
             {
@@ -1011,8 +1007,7 @@ namespace FENLEVEL.VC.Common
                     // Count not found!
                     return null;
                 }
-                string outData = data.Substring(loc + len);
-                return outData;
+                return data.Substring(loc + len);
             }
             catch (Exception e)
             {
@@ -1495,8 +1490,7 @@ namespace FENLEVEL.VC.Common
                 {
                     throw new Exception("User context not set");
                 }
-                string eSigCode = user.ESig;
-                return eSigCode;
+                return user.ESig;
             }
             catch (Exception e)
             {
