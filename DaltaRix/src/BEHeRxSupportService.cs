@@ -208,18 +208,18 @@ namespace DaltaRix
         {
             bool ok = false;
             // The parameter entity is "USR.`" plus a handle, so user handle 42 gives "USR.`42".
-            string VuJ = "USR.`" + VCInit.VCUser().Handle.ToString();
+            string entity = "USR.`" + VCInit.VCUser().Handle.ToString();
 
             //First - Check if user has Medhistory Access
-            ok = VCInit.CallRPCBool("CIAVMRPC GETPAR", "APSP NCPDP USER SERVICE LEVEL", VuJ, "MedHistory");
+            ok = VCInit.CallRPCBool("CIAVMRPC GETPAR", "APSP NCPDP USER SERVICE LEVEL", entity, "MedHistory");
 
             //Second - Check if provider has Medhistory Access
             if (!ok)
             {
                 // The encounter provider is checked only when the current user lacks the
                 // MedHistory level.
-                VuJ = "USR.`" + VCInit.VCEncounter().Provider.ToString();
-                ok = VCInit.CallRPCBool("CIAVMRPC GETPAR", "APSP NCPDP USER SERVICE LEVEL", VuJ, "MedHistory");
+                entity = "USR.`" + VCInit.VCEncounter().Provider.ToString();
+                ok = VCInit.CallRPCBool("CIAVMRPC GETPAR", "APSP NCPDP USER SERVICE LEVEL", entity, "MedHistory");
                 
             }
 
