@@ -60,7 +60,7 @@ namespace DaltaRix
             }
             else
             {
-                Views.SSMedHistoryDisplay disp = new Views.SSMedHistoryDisplay(ReqIEN, xmlData);
+                new Views.SSMedHistoryDisplay(ReqIEN, xmlData);
             }
 
             return true;
@@ -113,7 +113,6 @@ namespace DaltaRix
         {
             List<SubscriberJSON.Rootobject> subscribers = new List<SubscriberJSON.Rootobject>();
    
-            string temp = "";
             XmlDocument xmlDoc = new XmlDocument();
             XmlDocument jsonDoc = new XmlDocument();
                 
@@ -190,14 +189,11 @@ namespace DaltaRix
                 foreach (SubscriberJSON.Rootobject subscribers1 in subscribers)
                 {
                     jsonDoc = JsonConvert.DeserializeXmlNode(JsonConvert.SerializeObject(subscribers1, Newtonsoft.Json.Formatting.Indented), "Subscriber");
-                    XmlNode temp2 = xmlDoc.ImportNode(jsonDoc.DocumentElement, true);
-                    xmlDoc.DocumentElement.AppendChild(temp2);
+                    xmlDoc.DocumentElement.AppendChild(xmlDoc.ImportNode(jsonDoc.DocumentElement, true));
 
                 }
 
-            temp = xmlDoc.OuterXml;
-                  
-            return temp;
+            return xmlDoc.OuterXml;
         }
 
         /// <summary>
@@ -237,7 +233,6 @@ namespace DaltaRix
             // Age is left as deserialized so the report still shows.
             try
             {
-                var rx = message.Body.RxHistoryResponse.Patient.HumanPatient.DateOfBirth.Date;
                 tempAge = Helpers.FormatAge(message.Body.RxHistoryResponse.Patient.HumanPatient.DateOfBirth.Date);
                 message.Body.RxHistoryResponse.Patient.HumanPatient.Age = tempAge;
             }
