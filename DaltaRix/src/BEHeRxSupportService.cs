@@ -186,9 +186,9 @@ namespace DaltaRix
                 }
 
                 //Metatype - Subscriber
-                foreach (SubscriberJSON.Rootobject subscribers1 in subscribers)
+                foreach (SubscriberJSON.Rootobject subscriberRoot in subscribers)
                 {
-                    jsonDoc = JsonConvert.DeserializeXmlNode(JsonConvert.SerializeObject(subscribers1, Newtonsoft.Json.Formatting.Indented), "Subscriber");
+                    jsonDoc = JsonConvert.DeserializeXmlNode(JsonConvert.SerializeObject(subscriberRoot, Newtonsoft.Json.Formatting.Indented), "Subscriber");
                     xmlDoc.DocumentElement.AppendChild(xmlDoc.ImportNode(jsonDoc.DocumentElement, true));
 
                 }
@@ -240,11 +240,11 @@ namespace DaltaRix
             {  
             }
 
-            string TempXML = serializer.Serialize<Message>(message);
+            string reportXml = serializer.Serialize<Message>(message);
             
             // File mode writes the HTML to a temporary file, which DetailHTML deletes after its
             // modal window closes.
-            DetailHTML.Execute("Full Content", TempXML, Constants.Files.XSLFULLHISTORY, Constants.GenerateHTMLType.File);
+            DetailHTML.Execute("Full Content", reportXml, Constants.Files.XSLFULLHISTORY, Constants.GenerateHTMLType.File);
 
         }
 
