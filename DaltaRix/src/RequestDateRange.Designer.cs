@@ -72,7 +72,7 @@ namespace DaltaRix
 
 
             DateTime start, end;
-            string temp = "";
+            string requestXml = "";
 
             if (dtpStart.Value > dtpEnd.Value)
             {
@@ -86,19 +86,19 @@ namespace DaltaRix
             }
 
             //Build XML Request Message and then send to VistA
-            temp=GenerateRequestXML(start, end);
+            requestXml=GenerateRequestXML(start, end);
 
-            if (!String.IsNullOrEmpty(temp))
+            if (!String.IsNullOrEmpty(requestXml))
             {
 
-                string outText = Helpers.FormatXml(temp);
-                string[] someArray = Helpers.SplitStringToArray(outText);
+                string outText = Helpers.FormatXml(requestXml);
+                string[] requestLines = Helpers.SplitStringToArray(outText);
 
                 string output =
                     RpcClient.CallString("APSPESMH REQMH",patientHandle, providerHandle,
                         DateFunctions.DateToFMDateStr(start),
                         DateFunctions.DateToFMDateStr(end),
-                        someArray);
+                        requestLines);
 
                 if(output.Piece("^",1)=="-1")
                 {
