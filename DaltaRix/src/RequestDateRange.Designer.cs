@@ -154,8 +154,7 @@ namespace DaltaRix
                 obj.Header.From.Value = 1457623993;
                 obj.Header.From.Qualifier = "D";
                 obj.Header.MessageID = 50000000;
-                var dt = DateFunctions.FMDateToDate(Context.FMNow);
-                obj.Header.SentTime = dt;
+                obj.Header.SentTime = DateFunctions.FMDateToDate(Context.FMNow);
                 obj.Header.SenderSoftware.SenderSoftwareDeveloper = "NCPDP Conformance Tool";
                 obj.Header.SenderSoftware.SenderSoftwareProduct = 443;
                 obj.Header.SenderSoftware.SenderSoftwareVersionRelease = Convert.ToDecimal(12.1);
