@@ -157,7 +157,7 @@ namespace DaltaRix
                 obj.Header.SentTime = DateFunctions.FMDateToDate(Context.FMNow);
                 obj.Header.SenderSoftware.SenderSoftwareDeveloper = "NCPDP Conformance Tool";
                 obj.Header.SenderSoftware.SenderSoftwareProduct = 443;
-                obj.Header.SenderSoftware.SenderSoftwareVersionRelease = Convert.ToDecimal(12.1);
+                obj.Header.SenderSoftware.SenderSoftwareVersionRelease = 12.1m;
 
                 //BenefitsCoordination
                 obj.Body.RxHistoryRequest.BenefitsCoordination.PayerIdentification.IINNumber = "PBM123";
