@@ -51,11 +51,11 @@ namespace DaltaRix.Views
             TextWriter textWriter = new StringWriter(htmlOutput);
 
 
-            XmlReader xpath = XmlReader.Create(Helpers.StringToStream(data));
+            XmlReader input = XmlReader.Create(Helpers.StringToStream(data));
             // Doesn't do anything it's just needed for the function.
             XsltArgumentList xslArg = new XsltArgumentList();
 
-            xslTrans.Transform(xpath, xslArg, textWriter);
+            xslTrans.Transform(input, xslArg, textWriter);
 
             if (type == Constants.GenerateHTMLType.File)
             {
