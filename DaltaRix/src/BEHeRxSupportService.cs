@@ -225,7 +225,6 @@ namespace DaltaRix
         internal void SSMedHistoryCompleteDisplay(string xmlData)
         {
             XMLSerializer serializer = new XMLSerializer();
-            string tempAge = "Unknown";
 
             Message message = serializer.Deserialize<Message>(xmlData);
 
@@ -233,8 +232,7 @@ namespace DaltaRix
             // Age is left as deserialized so the report still shows.
             try
             {
-                tempAge = Helpers.FormatAge(message.Body.RxHistoryResponse.Patient.HumanPatient.DateOfBirth.Date);
-                message.Body.RxHistoryResponse.Patient.HumanPatient.Age = tempAge;
+                message.Body.RxHistoryResponse.Patient.HumanPatient.Age = Helpers.FormatAge(message.Body.RxHistoryResponse.Patient.HumanPatient.DateOfBirth.Date);
             }
             catch (Exception)
             {  
