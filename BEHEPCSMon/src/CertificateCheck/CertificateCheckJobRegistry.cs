@@ -8,7 +8,7 @@ namespace BEHEPCSMon.CertificateCheck
         /// </summary>
         public CertificateCheckJobRegistry(int schedule)
         {
-            Schedule<TenantAwareCertificateCheckJob>().WithName("Certificate Check").ToRunNow().AndEvery(System.Convert.ToInt32(schedule)).Milliseconds();
+            Schedule<TenantAwareCertificateCheckJob>().WithName("Certificate Check").ToRunNow().AndEvery(schedule).Milliseconds();
         }
     }
 }

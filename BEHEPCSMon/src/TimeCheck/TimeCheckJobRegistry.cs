@@ -1,6 +1,5 @@
 using BEHEPCSMon.Common;
 using FluentScheduler;
-using System;
 
 namespace BEHEPCSMon.TimeCheck
 {
@@ -11,7 +10,7 @@ namespace BEHEPCSMon.TimeCheck
             // Runs once immediately at JobManager initialization, then every schedule
             // milliseconds.
             Schedule<TenantAwareJob<TimeCheckJob>>().WithName(Constants.TimeCheck).ToRunNow()
-                .AndEvery(Convert.ToInt32(schedule)).Milliseconds();
+                .AndEvery(schedule).Milliseconds();
         }
     }
 }
