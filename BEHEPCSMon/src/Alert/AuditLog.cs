@@ -28,7 +28,7 @@ namespace BEHEPCSMon.Alert
         /// </summary>
         public void Audit(params object[] paramters)
         {
-            var response = session.CallRemoteProcedure(Constants.BusaAudit, paramters);
+            session.CallRemoteProcedure(Constants.BusaAudit, paramters);
         }
     }
 }

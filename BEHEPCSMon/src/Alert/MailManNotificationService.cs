@@ -31,7 +31,7 @@ namespace BEHEPCSMon.Alert
         {
             // Sends "body^subject^group" with the fixed group as recipient. A '^' in the body
             // starts a new line, as the summary above describes. The response is not checked.
-            var response = remoteSession.CallRemoteProcedure(RpcName, body + "^" + subject + "^" + MailManGroup);  
+            remoteSession.CallRemoteProcedure(RpcName, body + "^" + subject + "^" + MailManGroup);  
         }
     }
 }

@@ -38,8 +38,7 @@ namespace BEHEPCSMon.CertificateCheck
             var temp = rpmsCertInfoRecord.Split('^');
             result.Serial = temp[0];
 
-            var temp2 = temp[1].Split('\x1C');
-            result.CrlEndpoints.AddRange(temp2);
+            result.CrlEndpoints.AddRange(temp[1].Split('\x1C'));
 
             return result;
         }

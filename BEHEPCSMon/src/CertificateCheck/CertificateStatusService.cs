@@ -20,7 +20,7 @@ namespace BEHEPCSMon.CertificateCheck
         /// </summary>
         public void UpdateCertificateStatus(string serial, RevocationStatus status)
         {
-            var result = remoteSession.CallRemoteProcedure(Constants.RPC.UpdateCert, serial, status.ToRpmsValue());
+            remoteSession.CallRemoteProcedure(Constants.RPC.UpdateCert, serial, status.ToRpmsValue());
         }
 
         public IEnumerable<CertificateInfo> GetRegisteredCertificates()

@@ -19,8 +19,7 @@ namespace BEHEPCSMon.Common
                 using (Stream stream = webClient.OpenRead(new Uri(url)))
                 {
                     X509CrlParser parser = new X509CrlParser();
-                    X509Crl crl = parser.ReadCrl(stream);
-                    return crl;
+                    return parser.ReadCrl(stream);
                 }
             }
             catch (Exception e)

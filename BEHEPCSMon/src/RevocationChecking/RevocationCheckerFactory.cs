@@ -24,8 +24,8 @@ namespace BEHEPCSMon.RevocationChecking
             // several. The query is lazy and is re-evaluated against the cache each time it is
             // enumerated.
             var cachedCheckers = _cachedCheckers.Where(cached => cached is CrlRevocationChecker)
-                .Select(cached => new { cchk = (CrlRevocationChecker) cached })
-                .Where(c => c.cchk.CrlEndpoints.Any(x => certInfo.CrlEndpoints.Any(y => x == y))).Select(c => c.cchk);
+                .Select(cached => (CrlRevocationChecker) cached)
+                .Where(checker => checker.CrlEndpoints.Any(x => certInfo.CrlEndpoints.Any(y => x == y)));
 
             if (cachedCheckers.Any()) return cachedCheckers;
 

@@ -22,16 +22,13 @@ namespace BEHEPCSMon.TimeCheck
             // fraction since 1900-01-01. For example, a fraction of 0x80000000 adds 500 ms.
             ulong intpart = (ulong)response[40] << 24 | (ulong)response[41] << 16 | (ulong)response[42] << 8 | response[43];
             ulong fractpart = (ulong)response[44] << 24 | (ulong)response[45] << 16 | (ulong)response[46] << 8 | response[47];
-            var milliseconds = intpart * 1000 + fractpart * 1000 / 0x100000000L;
-            return milliseconds;
+            return intpart * 1000 + fractpart * 1000 / 0x100000000L;
         }
 
         public static implicit operator DateTime(NtpResponse me)
         {
             // The result has DateTimeKind.Unspecified, but the value is NTP time, which is UTC.
-            var date = new DateTime(1900, 1, 1, 0, 0, 0).AddMilliseconds((long)me.TotalMs);
-
-            return date;
+            return new DateTime(1900, 1, 1, 0, 0, 0).AddMilliseconds((long)me.TotalMs);
         }
     }
 }

@@ -44,9 +44,7 @@ namespace BEHEPCSMon.TimeCheck
             }
 
 
-            var response = new NtpResponse(ntpData);
-
-            return response;
+            return new NtpResponse(ntpData);
         }
     }
 
@@ -103,8 +101,7 @@ namespace BEHEPCSMon.TimeCheck
                         socket.Send(ntpData);
                         socket.Receive(ntpData);
                         socket.Close();
-                        var response = new NtpResponse(ntpData);
-                        return response;
+                        return new NtpResponse(ntpData);
                     }
                 }
                 catch (Exception)
