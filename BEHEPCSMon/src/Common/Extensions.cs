@@ -11,7 +11,7 @@ namespace BEHEPCSMon.Common
         /// Any failure, including a malformed URL, is rethrown as a plain Exception that names the
         /// URL and keeps the original as its inner exception.
         /// </summary>
-        public static X509Crl GetCrlDistributionPoint(this string url)
+        public static X509Crl DownloadCrl(this string url)
         {
             try
             {

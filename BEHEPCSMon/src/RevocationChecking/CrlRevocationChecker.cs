@@ -71,7 +71,7 @@ namespace BEHEPCSMon.RevocationChecking
             {
                 try
                 {
-                    X509Crl aCrl = crl.GetCrlDistributionPoint();
+                    X509Crl aCrl = crl.DownloadCrl();
                     if (aCrl == null)
                     {
                         continue;
