@@ -26,9 +26,9 @@ namespace BEHEPCSMon.Alert
         /// <summary>
         /// Parameters are sent as-is, joined with '^' by the session. The response is not checked.
         /// </summary>
-        public void Audit(params object[] paramters)
+        public void Audit(params object[] parameters)
         {
-            session.CallRemoteProcedure(Constants.BusaAudit, paramters);
+            session.CallRemoteProcedure(Constants.BusaAudit, parameters);
         }
     }
 }

@@ -5,6 +5,6 @@ namespace BEHEPCSMon.Alert
         /// <summary>
         /// Positional parameters forwarded to the audit RPC.
         /// </summary>
-        void Audit(params object[] paramters);
+        void Audit(params object[] parameters);
     }
 }

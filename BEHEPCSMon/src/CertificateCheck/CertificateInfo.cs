@@ -35,10 +35,10 @@ namespace BEHEPCSMon.CertificateCheck
         {
             CertificateInfo result = new CertificateInfo();
 
-            var temp = rpmsCertInfoRecord.Split('^');
-            result.Serial = temp[0];
+            var fields = rpmsCertInfoRecord.Split('^');
+            result.Serial = fields[0];
 
-            result.CrlEndpoints.AddRange(temp[1].Split('\x1C'));
+            result.CrlEndpoints.AddRange(fields[1].Split('\x1C'));
 
             return result;
         }

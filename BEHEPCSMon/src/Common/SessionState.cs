@@ -16,9 +16,9 @@ namespace BEHEPCSMon.Common
             // A missing key returns null, the same as a stored null value.
             if (!store.ContainsKey(key)) return null;
 
-            store.TryGetValue(key, out var temp);
+            store.TryGetValue(key, out var value);
 
-            return temp;
+            return value;
         }
 
         public bool ContainsKey(string key) => store.ContainsKey(key);

@@ -67,11 +67,11 @@ namespace BEHEPCSMon.RevocationChecking
         {
             if (CRL != null) return;
 
-            foreach (string crl in CrlEndpoints)
+            foreach (string endpoint in CrlEndpoints)
             {
                 try
                 {
-                    X509Crl aCrl = crl.DownloadCrl();
+                    X509Crl aCrl = endpoint.DownloadCrl();
                     if (aCrl == null)
                     {
                         continue;
@@ -85,7 +85,7 @@ namespace BEHEPCSMon.RevocationChecking
                 }
                 catch (Exception e)
                 {
-                    logger.Error(e, $"Error retrieving CRL from remote server '{crl}'");
+                    logger.Error(e, $"Error retrieving CRL from remote server '{endpoint}'");
                     continue;
                 }
 
