@@ -27,7 +27,7 @@ namespace BEHEPCSMon.TimeCheck
             ntpData[0] = 0x1B; // LI = 0 (no warning), VN = 3 (IPv4 only), Mode = 3 (Client Mode)
 
             var addresses = Dns.GetHostEntry(server).AddressList;
-            var ipEndPoint = new IPEndPoint(addresses[0], 123);
+            var ipEndPoint = new IPEndPoint(addresses[0], TimeServer.NTP_PORT);
             var socket = new Socket(ipEndPoint.AddressFamily, SocketType.Dgram, ProtocolType.Udp);
 
             socket.ReceiveTimeout = 3000;
@@ -51,7 +51,7 @@ namespace BEHEPCSMon.TimeCheck
     public class TimeServer
     {
         public const int DefaultAttemptCount = 20;
-        private const int NTP_PORT = 123;
+        internal const int NTP_PORT = 123;
         private const int DefaultReceiveTimeoutMs = 5000;
         private IPAddress _address;
 
